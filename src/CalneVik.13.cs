@@ -14,20 +14,11 @@ namespace MiroVio
         /* Class -----------------------------------------------------
          * Purpose: Defines a workbook code to be loaded
          * -------------------------------------------------------------*/
-        public class WorkbookCode
+        public partial class WorkbookCode
         /// WorkbookCode 
         /// Workbooks can have many Workbook codes assigned to them. These are the individual 
         /// work packages that are available to be attached to labour tasks. 
         {
-            public int id { get; set; }
-            public string code { get; set; }
-            public string description { get; set; }
-            public string additional_description { get; set; }
-            public string uom { get; set; }
-            public bool visible_website_only { get; set; }
-            public Int32 status { get; set; }
-            public Int32 workbook_id { get; set; }
-            public string external_ref { get; set; }
             public WorkbookCode(Int32 WorkbookCodeID)
             {
                 try

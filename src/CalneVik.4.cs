@@ -125,7 +125,7 @@ namespace MiroVio
 
                 // Calls the two-argument method of the same name, not this one, so this is not
                 // recursion.
-                string result = getEquipmentTasksByExtRef(id, extref);
+                string result = CalneVik.getEquipmentTasksByExtRef(id, extref);
                 if (result != null)
                 {
                     JArray tasks = JArray.Parse(result);

@@ -125,7 +125,7 @@ namespace MiroVio
 
         // Unset dates (DateTime.MinValue) are sent as JSON null. Other dates use "yyyy-MM-dd
         // HH:mm:ss", for example 5 March 2021 14:07:09 becomes "2021-03-05 14:07:09".
-        jo.Add(
+        jo = new JObject(
             new JProperty("Job", new JObject(
                   new JProperty("id", id),
                   new JProperty("external_ref", external_ref),

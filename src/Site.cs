@@ -235,7 +235,7 @@ namespace MiroVio
             {
                 List<SiteTask> equipmentList = new List<SiteTask>();
 
-                string responseBody = getSiteTasksByExtRef(id, extref);
+                string responseBody = CalneVik.getSiteTasksByExtRef(id, extref);
 
                 if (responseBody != null)
                 {
