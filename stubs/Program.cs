@@ -1,0 +1,17 @@
+// Stand-in of the field-service REST service: runs it until the process is stopped.
+// Usage: ServiceStandIn.exe PORT CLIENTID KEY
+using System;
+using System.Threading;
+
+namespace ServiceStandIn
+{
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            StandIn service = new StandIn(int.Parse(args[1]), args[2]);
+            Console.WriteLine("Stand-in listening on " + service.Start(int.Parse(args[0])));
+            Thread.Sleep(Timeout.Infinite);
+        }
+    }
+}

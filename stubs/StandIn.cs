@@ -1,0 +1,409 @@
+// Stand-in of the field-service REST service that the MiroVio library calls. The real service
+// can't be had here, so this is a plain in-memory HTTP service on 127.0.0.1, written from the
+// library's own calls (shared/api-notes.md). Every answer comes from what was stored through
+// calls; what only the service's other clients make goes in through Create, as they would.
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Web;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace ServiceStandIn
+{
+    public partial class StandIn
+    {
+        public const string NotFound = "{\"Error\":\"Record was not found\"}";
+        public const string NoRecords = "{\"Error\":\"No records found\"}";
+
+        // record type (the lower-case path name) -> the wrapper its records are written under
+        static readonly Dictionary<string, string> Wrappers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        {
+            {"customer","Customer"}, {"site","Site"}, {"contact","Contact"}, {"equipment","Equipment"},
+            {"equipmenttype","EquipmentType"}, {"equipmentattribute","EquipmentAttribute"},
+            {"equipmentattributevalue","EquipmentAttributeValue"}, {"masterequipment","MasterEquipment"},
+            {"masterequipmentattributevalue","MasterEquipmentAttributeValue"},
+            {"equipmenttypequestion","EquipmentTypeQuestion"}, {"equipmenttask","EquipmentTask"},
+            {"sitetask","SiteTask"}, {"jobtask","JobTask"}, {"formbuilder","FormBuilder"},
+            {"job","Job"}, {"jobschedule","JobSchedule"}, {"jobanswer","JobAnswer"}, {"jobquestion","JobQuestion"},
+            {"jobtype","JobType"}, {"jobreport","JobReport"}, {"jobpriority","JobPriority"},
+            {"personneldetail","PersonnelDetail"}, {"product","Product"}, {"store","Store"},
+            {"prompttype","PromptType"}, {"timesheet","Timesheet"}, {"workflow","Workflow"},
+            {"worksection","WorkSection"}, {"reportquestion","ReportQuestion"}, {"entityquestion","EntityQuestion"},
+            {"workbook","Workbook"}, {"workbookcode","WorkbookCode"}, {"worklocation","Worklocation"},
+        };
+
+        // a field the service refuses to store empty, by record type
+        static readonly Dictionary<string, string> Required = new Dictionary<string, string>
+        {
+            {"customer","name"}, {"site","name"}, {"contact","last_name"},
+        };
+
+        readonly int clientId;
+        readonly string key;
+        readonly Dictionary<string, SortedDictionary<int, JObject>> tables = new Dictionary<string, SortedDictionary<int, JObject>>();
+        readonly Dictionary<string, int> lastIds = new Dictionary<string, int>();
+        HttpListener listener;
+        Thread loop;
+
+        public StandIn(int clientId, string key)
+        {
+            this.clientId = clientId;
+            this.key = key;
+        }
+
+        /// Starts listening on 127.0.0.1; port 0 takes a free one. Returns the base URL.
+        public string Start(int port)
+        {
+            if (port == 0)
+            {
+                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+            }
+            listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            loop = new Thread(Listen) { IsBackground = true };
+            loop.Start();
+            return "http://127.0.0.1:" + port;
+        }
+
+        public void Stop()
+        {
+            listener.Close();
+        }
+
+        void Listen()
+        {
+            while (true)
+            {
+                HttpListenerContext context;
+                try { context = listener.GetContext(); }
+                catch (Exception) { return; }
+                string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+                string reply;
+                try { reply = Answer(context.Request.HttpMethod, context.Request.Url.AbsolutePath, HttpUtility.ParseQueryString(context.Request.Url.Query), body); }
+                catch (Exception e) { reply = Error(e.Message); }
+                byte[] bytes = Encoding.UTF8.GetBytes(reply);
+                context.Response.StatusCode = 200;
+                context.Response.ContentType = "application/json";
+                context.Response.ContentLength64 = bytes.Length;
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
+            }
+        }
+
+        /// One request: checks the auth query, then routes the path from its first known resource name.
+        public string Answer(string method, string path, NameValueCollection query, string body)
+        {
+            if (!Authorised(query["auth"])) return Error("Authentication failed");
+            string[] all = path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries).Select(Uri.UnescapeDataString).ToArray();
+            int start = Array.FindIndex(all, s => Resource(s) != null);
+            if (start < 0) return NotFound;
+            string[] seg = all.Skip(start).ToArray();
+            JToken data = null;
+            if (!string.IsNullOrWhiteSpace(body))
+            {
+                try { data = JToken.Parse(body); } catch (JsonReaderException) { data = new JValue(body); }
+            }
+            lock (tables)
+            {
+                return Route(method.ToUpperInvariant(), seg, query, data);
+            }
+        }
+
+        bool Authorised(string auth)
+        {
+            if (auth == null) return false;
+            JObject a;
+            try { a = JObject.Parse(auth); } catch (JsonReaderException) { return false; }
+            return (string)a["client_id"] == clientId.ToString() && (string)a["auth"] == Md5(key + (string)a["timestamp"]);
+        }
+
+        static string Md5(string input)
+        {
+            byte[] hash = MD5.Create().ComputeHash(Encoding.ASCII.GetBytes(input));
+            return string.Concat(hash.Select(b => b.ToString("x2")));
+        }
+
+        // the record type a path segment names, singular or plural, or the segment of a special route
+        static string Resource(string segment)
+        {
+            string s = segment.ToLowerInvariant();
+            if (Wrappers.ContainsKey(s) || Specials.Contains(s)) return s;
+            if (s.EndsWith("s") && Wrappers.ContainsKey(s.Substring(0, s.Length - 1))) return s.Substring(0, s.Length - 1);
+            return null;
+        }
+
+        static readonly HashSet<string> Specials = new HashSet<string> { "findsite", "saveentityanswer" };
+
+        string Route(string method, string[] seg, NameValueCollection query, JToken data)
+        {
+            string first = seg[0].ToLowerInvariant();
+            string type = Resource(first);
+            bool plural = !Wrappers.ContainsKey(first) && !Specials.Contains(first);
+            string special = Special(method, first, seg, query, data);
+            if (special != null) return special;
+            if (seg.Length == 1)
+            {
+                if (method == "POST" && plural) return Write(type, (JObject)data, 0);
+                if (method == "GET" && plural) return List(All(type));
+                return NotFound;
+            }
+            if (seg[1].Equals("extref", StringComparison.OrdinalIgnoreCase))
+            {
+                if (seg.Length == 2)
+                {
+                    JObject found = query["code"] != null ? FindCode(type, query["code"]) : Find(type, query["extref"]);
+                    return found == null ? NotFound : new JObject(new JProperty(Wrappers[type], new JObject(new JProperty("id", Id(found))))).ToString();
+                }
+                JObject byRef = Find(type, query["extref"] ?? seg[2]);
+                if (byRef == null) return NotFound;
+                if (seg.Length == 3) return Read(type, byRef).ToString();
+                return Child(method, type, Id(byRef), seg.Skip(3).ToArray(), query, data);
+            }
+            int id;
+            if (!int.TryParse(seg[1], out id)) return NotFound;
+            if (seg.Length == 2)
+            {
+                if (method == "POST") return Write(type, (JObject)data, id);
+                if (method == "DELETE") return Remove(type, id);
+                JObject record = Get(type, id);
+                return record == null ? NotFound : Read(type, record).ToString();
+            }
+            if (Get(type, id) == null) return NotFound;
+            return Child(method, type, id, seg.Skip(2).ToArray(), query, data);
+        }
+
+        // routes that are not a record type's own
+        string Special(string method, string first, string[] seg, NameValueCollection query, JToken data)
+        {
+            switch (first)
+            {
+                case "findsite":
+                    string[] keys = { "address_1", "address_2", "city", "county", "postcode" };
+                    JObject site = All("site").FirstOrDefault(r => keys.All(k => string.Equals((string)Fields(r)[k] ?? "", query[k] ?? "", StringComparison.OrdinalIgnoreCase)));
+                    return site == null ? NotFound : site.ToString();
+                case "saveentityanswer":
+                    JObject owner = Get(seg[1].ToLowerInvariant(), int.Parse(seg[2]));
+                    if (owner == null || Get("entityquestion", int.Parse(seg[3])) == null) return NotFound;
+                    JObject answers = (JObject)(owner["EntityAnswer"] ?? (owner["EntityAnswer"] = new JObject()));
+                    answers[seg[3]] = data["EntityAnswer"]["value"];
+                    return Success(int.Parse(seg[2]));
+            }
+            return null;
+        }
+
+        // /{type}/{id}/{child}...: what is held under a record
+        string Child(string method, string type, int id, string[] seg, NameValueCollection query, JToken data)
+        {
+            string child = seg[0].ToLowerInvariant();
+            switch (type + "/" + child)
+            {
+                case "customer/sites":
+                    if (method == "GET") return List(All("site").Where(r => Linked(r, "customer_ids", id)));
+                    int siteId = seg.Length > 1 ? int.Parse(seg[1]) : 0;
+                    if (method == "DELETE")
+                    {
+                        JObject linked = Get("site", siteId);
+                        if (linked == null || !Linked(linked, "customer_ids", id)) return NotFound;
+                        ((JArray)linked["customer_ids"]).Where(t => (int)t == id).ToList().ForEach(t => t.Remove());
+                        return Success(siteId);
+                    }
+                    string written = Write("site", (JObject)data, siteId);
+                    int savedSite = Written(written);
+                    if (savedSite > 0) Link(Get("site", savedSite), "customer_ids", id);
+                    return written;
+                case "site/customers":
+                    return Bare("customer", All("customer").Where(c => Linked(Get(type, id), "customer_ids", Id(c))));
+                case "site/contacts":
+                    return Children(method, "contact", "site_id", id, data, Bare);
+                case "site/equipments":
+                    return Children(method, "equipment", "site_id", id, data, Bare);
+                case "equipment/attributevalues":
+                    return Values("equipmentattributevalue", "equipment_id", id);
+                case "masterequipment/attributevalues":
+                    return Values("masterequipmentattributevalue", "master_equipment_id", id);
+            }
+            return NotFound;
+        }
+
+        // a list held by a foreign key: GET lists the children in the given shape, POST writes one under the parent
+        string Children(string method, string childType, string key, int parentId, JToken data, Func<string, IEnumerable<JObject>, string> shape)
+        {
+            if (method == "GET") return shape(childType, All(childType).Where(r => (int?)Fields(r)[key] == parentId));
+            JObject body = (JObject)data;
+            body[Wrappers[childType]][key] = parentId;
+            return Write(childType, body, (int?)body[Wrappers[childType]]["id"] ?? 0);
+        }
+
+        // attribute values of an equipment or master equipment, bare, each with its attribute's reference
+        string Values(string valueType, string key, int ownerId)
+        {
+            return new JArray(All(valueType).Select(Fields).Where(v => (int?)v[key] == ownerId).Select(v =>
+            {
+                JObject value = (JObject)v.DeepClone();
+                JObject attribute = Get("equipmentattribute", (int?)v["equipment_attribute_id"] ?? 0);
+                value["EquipmentAttribute"] = new JObject(new JProperty("external_ref", attribute == null ? v["external_ref"] : Fields(attribute)["external_ref"]));
+                return value;
+            })).ToString();
+        }
+
+        // the values posted inside an equipment or master equipment become records of their own
+        void StoreValues(string type, int ownerId)
+        {
+            string valueType = type + "attributevalue", key = type == "equipment" ? "equipment_id" : "master_equipment_id";
+            JObject owner = Fields(Get(type, ownerId));
+            JArray posted = owner[Wrappers[valueType]] as JArray;
+            if (posted == null) return;
+            owner.Remove(Wrappers[valueType]);
+            foreach (JObject value in posted.Children<JObject>())
+            {
+                value[key] = ownerId;
+                JObject same = All(valueType).FirstOrDefault(r => Id(r) == ((int?)value["id"] ?? -1)
+                    || ((int?)Fields(r)[key] == ownerId && (int?)Fields(r)["equipment_attribute_id"] == (int?)value["equipment_attribute_id"]));
+                Store(valueType, new JObject(new JProperty(Wrappers[valueType], value)), same == null ? 0 : Id(same));
+            }
+        }
+
+        static bool Linked(JObject record, string name, int id)
+        {
+            return record != null && record[name] is JArray ids && ids.Any(t => (int)t == id);
+        }
+
+        static void Link(JObject record, string name, int id)
+        {
+            if (!Linked(record, name, id)) ((JArray)(record[name] ?? (record[name] = new JArray()))).Add(id);
+        }
+
+        // ---- the store ----
+
+        SortedDictionary<int, JObject> Table(string type)
+        {
+            SortedDictionary<int, JObject> table;
+            if (!tables.TryGetValue(type, out table)) tables[type] = table = new SortedDictionary<int, JObject>();
+            return table;
+        }
+
+        public JObject Get(string type, int id)
+        {
+            JObject record;
+            return Table(type).TryGetValue(id, out record) ? record : null;
+        }
+
+        public IEnumerable<JObject> All(string type)
+        {
+            return Table(type).Values.ToList();
+        }
+
+        static JObject Fields(JObject record)
+        {
+            return (JObject)record.Properties().First(p => p.Value is JObject).Value;
+        }
+
+        static int Id(JObject record)
+        {
+            return (int)Fields(record)["id"];
+        }
+
+        JObject Find(string type, string extref)
+        {
+            return All(type).FirstOrDefault(r => extref != null && (string)Fields(r)["external_ref"] == extref);
+        }
+
+        JObject FindCode(string type, string code)
+        {
+            return null;
+        }
+
+        /// The create path of the service's other clients (the mobile app, the office): stores a
+        /// record of the type under its wrapper and returns its id.
+        public int Create(string type, JObject body)
+        {
+            lock (tables)
+            {
+                return Store(type, body, 0);
+            }
+        }
+
+        // creates (id 0) or updates: an update merges the posted wrapper into the stored one and
+        // replaces what else was posted beside it
+        int Store(string type, JObject body, int id)
+        {
+            string wrapper = Wrappers[type];
+            JObject record = id == 0 ? null : Get(type, id);
+            if (record == null)
+            {
+                if (id == 0) id = lastIds[type] = (lastIds.TryGetValue(type, out int last) ? last : 0) + 1;
+                record = new JObject(new JProperty(wrapper, new JObject()));
+                Table(type)[id] = record;
+            }
+            foreach (JProperty p in body.Properties())
+            {
+                if (p.Name == wrapper) ((JObject)record[wrapper]).Merge(p.Value, new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
+                else record[p.Name] = p.Value.DeepClone();
+            }
+            record[wrapper]["id"] = id;
+            if (type == "equipment" || type == "masterequipment") StoreValues(type, id);
+            return id;
+        }
+
+        string Write(string type, JObject body, int id)
+        {
+            if (body == null || !(body[Wrappers[type]] is JObject)) return Error("No " + Wrappers[type] + " given");
+            if (id != 0 && Get(type, id) == null) return NotFound;
+            string required;
+            if (Required.TryGetValue(type, out required) && string.IsNullOrWhiteSpace((string)body[Wrappers[type]][required]))
+                return new JObject(new JProperty("Error", "The record could not be saved"),
+                    new JProperty("Fields", new JObject(new JProperty(required, new JArray("This field is required"))))).ToString();
+            return Success(Store(type, body, id));
+        }
+
+        string Remove(string type, int id)
+        {
+            return Table(type).Remove(id) ? Success(id) : NotFound;
+        }
+
+        // a record as its loader reads it
+        JObject Read(string type, JObject record)
+        {
+            return record;
+        }
+
+        static string List(IEnumerable<JObject> records)
+        {
+            return new JArray(records).ToString();
+        }
+
+        // records without their wrapper, with what was posted beside it
+        static string Bare(string type, IEnumerable<JObject> records)
+        {
+            return new JArray(records.Select(r => (JObject)Fields(r).DeepClone())).ToString();
+        }
+
+        static int Written(string reply)
+        {
+            JObject o = JObject.Parse(reply);
+            return o["Success"] != null ? (int)o["id"] : 0;
+        }
+
+        static string Success(int id)
+        {
+            return new JObject(new JProperty("Success", "Saved"), new JProperty("id", id.ToString())).ToString();
+        }
+
+        static string Error(string message)
+        {
+            return new JObject(new JProperty("Error", message)).ToString();
+        }
+    }
+}
