@@ -296,6 +296,18 @@ namespace MiroVio
 
             public void removeSite(Site theSite)
             {
+                // Detaches the site from this customer; the site itself stays.
+                string url = getAPIPath() + "/customer/" + this.id.ToString() + "/sites/" + theSite.id.ToString();
+                string response = CalneVik.DeleteRequest(url, "");
+                try
+                {
+                    JObject result = JObject.Parse(response);
+                    if (result["Error"] != null)
+                    {
+                        throw new ValidationFailureException(CalneVik.validationMessage(result));
+                    }
+                }
+                catch (Exception e) { throw e; }
             }
 
             public bool updateExtraAnswer(int entityQuestionID, string value)
