@@ -168,6 +168,7 @@ namespace MiroVio
                 catch (RallatiaObjectNotFoundException)
                 {
                     this.status = 0;
+                    attributeValues = new List<EquipmentAttributeValue>();
                 }
                 catch (Exception e)
                 {

@@ -30,9 +30,9 @@ namespace ServiceStandIn
             {"equipmenttype","EquipmentType"}, {"equipmentattribute","EquipmentAttribute"},
             {"equipmentattributevalue","EquipmentAttributeValue"}, {"masterequipment","MasterEquipment"},
             {"masterequipmentattributevalue","MasterEquipmentAttributeValue"},
-            {"equipmenttypequestion","EquipmentTypeQuestion"}, {"equipmenttask","EquipmentTask"},
+            {"equipmenttypequestion","EquipmentTypeQuestion"}, {"equipmenttypesequipmentattribute","EquipmentTypesEquipmentAttribute"}, {"equipmenttask","EquipmentTask"},
             {"sitetask","SiteTask"}, {"jobtask","JobTask"}, {"formbuilder","FormBuilder"},
-            {"job","Job"}, {"jobschedule","JobSchedule"}, {"jobanswer","JobAnswer"}, {"jobquestion","JobQuestion"},
+            {"job","Job"}, {"jobschedulequestion","JobScheduleQuestion"}, {"jobschedulelog","JobScheduleLog"}, {"auditlog","AuditLog"}, {"jobschedule","JobSchedule"}, {"jobanswer","JobAnswer"}, {"jobquestion","JobQuestion"},
             {"jobtype","JobType"}, {"jobreport","JobReport"}, {"jobpriority","JobPriority"},
             {"personneldetail","PersonnelDetail"}, {"product","Product"}, {"store","Store"},
             {"prompttype","PromptType"}, {"timesheet","Timesheet"}, {"workflow","Workflow"},
@@ -144,7 +144,16 @@ namespace ServiceStandIn
             return null;
         }
 
-        static readonly HashSet<string> Specials = new HashSet<string> { "findsite", "saveentityanswer" };
+        static readonly HashSet<string> Specials = new HashSet<string> { "findsite", "saveentityanswer", "jobpriorities", "jobreportanswers", "jobreportitem", "listnewjobreportsauditlogid" };
+
+        // job schedule questions are job questions of their own wrapper: both are read at /jobquestion/{id}
+        static string TableOf(string type)
+        {
+            return type == "jobschedulequestion" ? "jobquestion" : type;
+        }
+
+        // visit statuses after which a visit is no longer outstanding
+        static readonly int[] Finished = { 9, 10, 14, 30, 31, 32, 33, 34, 35 };
 
         string Route(string method, string[] seg, NameValueCollection query, JToken data)
         {
@@ -153,6 +162,7 @@ namespace ServiceStandIn
             bool plural = !Wrappers.ContainsKey(first) && !Specials.Contains(first);
             string special = Special(method, first, seg, query, data);
             if (special != null) return special;
+            if (plural && seg.Length > 1) return Collection(method, type, seg.Skip(1).ToArray(), query, data);
             if (seg.Length == 1)
             {
                 if (method == "POST" && plural) return Write(type, (JObject)data, 0);
@@ -193,6 +203,16 @@ namespace ServiceStandIn
                     string[] keys = { "address_1", "address_2", "city", "county", "postcode" };
                     JObject site = All("site").FirstOrDefault(r => keys.All(k => string.Equals((string)Fields(r)[k] ?? "", query[k] ?? "", StringComparison.OrdinalIgnoreCase)));
                     return site == null ? NotFound : site.ToString();
+                case "jobpriorities":
+                    return new JObject(All("jobpriority").Select(r => new JProperty(Id(r).ToString(), Fields(r)["description"]))).ToString();
+                case "jobreportanswers":
+                    JObject report = Get("jobreport", int.Parse(seg[1]));
+                    return report == null ? NotFound : report.ToString();
+                case "jobreportitem":
+                    JObject withItem = All("jobreport").FirstOrDefault(r => r["Answers"] is JObject items && items.Properties().Any(i => (string)i.Value["id"] == seg[1]));
+                    return withItem == null ? NotFound : new JObject(new JProperty("JobReport", new JObject(new JProperty("id", Id(withItem))))).ToString();
+                case "listnewjobreportsauditlogid":
+                    return Bare("auditlog", All("auditlog").Where(r => Id(r) > int.Parse(seg[1])));
                 case "saveentityanswer":
                     JObject owner = Get(seg[1].ToLowerInvariant(), int.Parse(seg[2]));
                     if (owner == null || Get("entityquestion", int.Parse(seg[3])) == null) return NotFound;
@@ -201,6 +221,23 @@ namespace ServiceStandIn
                     return Success(int.Parse(seg[2]));
             }
             return null;
+        }
+
+        // /{types}/...: what is asked of a whole record type
+        string Collection(string method, string type, string[] seg, NameValueCollection query, JToken data)
+        {
+            switch (type + "/" + seg[0].ToLowerInvariant())
+            {
+                case "equipment/update":
+                    foreach (JObject item in ((JArray)data).Children<JObject>())
+                    {
+                        JObject fields = (JObject)(item["Equipment"] ?? item);
+                        if (Get("equipment", (int?)fields["id"] ?? 0) == null) return NotFound;
+                        Store("equipment", new JObject(new JProperty("Equipment", fields)), (int)fields["id"]);
+                    }
+                    return Success(0);
+            }
+            return NotFound;
         }
 
         // /{type}/{id}/{child}...: what is held under a record
@@ -233,6 +270,111 @@ namespace ServiceStandIn
                     return Values("equipmentattributevalue", "equipment_id", id);
                 case "masterequipment/attributevalues":
                     return Values("masterequipmentattributevalue", "master_equipment_id", id);
+                case "equipmenttype/equipmentattributes":
+                    if (method != "DELETE") return Children(method, "equipmenttypesequipmentattribute", "equipment_type_id", id, data, (t, r) => List(r));
+                    JObject link = All("equipmenttypesequipmentattribute").FirstOrDefault(r => (int?)Fields(r)["equipment_type_id"] == id && (string)Fields(r)["equipment_attribute_id"] == seg[1]);
+                    return link == null ? NotFound : Remove("equipmenttypesequipmentattribute", Id(link));
+                case "equipmenttype/equipmenttypeattributes":
+                    return List(TypeAttributes(id));
+                case "equipmenttype/equipmentattributelist":
+                    return Bare("equipmentattribute", TypeAttributes(id));
+                case "equipmenttype/equipmenttypeandattributelist":
+                    return new JObject(new JProperty("EquipmentType", new JObject(new JProperty("id", id))),
+                        new JProperty("EquipmentAttribute", JArray.Parse(Bare("equipmentattribute", TypeAttributes(id))))).ToString();
+                case "equipmenttype/equipmenttypequestions":
+                    return Children(method, "equipmenttypequestion", "equipment_type_id", id, data, (t, r) => new JObject(new JProperty(Wrappers[t], JArray.Parse(Bare(t, r)))).ToString());
+                case "equipmenttype/copy":
+                    int from = int.Parse(seg[1]);
+                    if (Get(type, from) == null) return NotFound;
+                    foreach (string copied in new[] { "equipmenttypesequipmentattribute", "equipmenttypequestion" })
+                        foreach (JObject r in All(copied).Where(r => (int?)Fields(r)["equipment_type_id"] == from))
+                        {
+                            JObject copy = (JObject)r.DeepClone();
+                            Fields(copy)["equipment_type_id"] = id;
+                            Store(copied, copy, 0);
+                        }
+                    return Success(id);
+                case "job/answer":
+                    return List(All("jobanswer").Where(r => (int?)Fields(r)["job_id"] == id));
+                case "job/equipment":
+                    return new JArray(Posted(type, id, "Equipment").Select(e => new JObject(new JProperty("EquipmentJob", new JObject(
+                        new JProperty("equipment_id", e["equipment_id"]), new JProperty("equipment_checked", e["value"]),
+                        new JProperty("created_by_personnel_detail_id", 0), new JProperty("created_by_user_id", 0)))))).ToString();
+                case "job/extra":
+                    return new JArray(Posted(type, id, "JobExtra")).ToString();
+                case "job/partstofit":
+                    return new JArray(Posted(type, id, "PartsToFit")).ToString();
+                case "job/cancel":
+                    return Status(id, 8);
+                case "job/setstatus":
+                    return Status(id, int.Parse(seg[1]));
+                case "job/cancelvisits":
+                case "job/deletevisits":
+                case "job/redownloadvisits":
+                    foreach (JObject visit in All("jobschedule").Where(v => (int?)Fields(v)["job_id"] == id && !Finished.Contains((int?)Fields(v)["status_id"] ?? 0)))
+                    {
+                        if (child == "deletevisits") Remove("jobschedule", Id(visit));
+                        else Fields(visit)["status_id"] = child == "cancelvisits" ? 10 : 2;
+                    }
+                    return Success(id);
+                case "job/reports":
+                    return List(All("jobreport").Where(r => (int?)Fields(r)["job_id"] == id));
+                case "job/schedules":
+                    return List(All("jobschedule").Where(r => (int?)Fields(r)["job_id"] == id));
+                case "job/pdf":
+                case "job/pdfs":
+                case "jobreport/pdf":
+                case "jobreport/pdfs":
+                case "timesheet/pdf":
+                    return new JObject(new JProperty("PDF", Convert.ToBase64String(Pdf(Wrappers[type] + " " + id + " " + string.Join(" ", seg), Fields(Get(type, id)))))).ToString();
+                case "jobschedule/send":
+                    Fields(Get(type, id))["status_id"] = 2;
+                    return Success(id);
+                case "jobschedule/cancel":
+                    Fields(Get(type, id))["status_id"] = 10;
+                    Fields(Get(type, id))["reason"] = data["reason"];
+                    return Success(id);
+                case "jobschedule/logs":
+                    return Children(method, "jobschedulelog", "job_schedule_id", id, data, Bare);
+                case "jobtype/questionlist":
+                    return Children(method, "jobquestion", "job_type_id", id, data, Bare);
+                case "jobtype/schedulequestionlist":
+                    return Children(method, "jobschedulequestion", "job_type_id", id, data, Bare);
+                case "jobtype/workflows":
+                    return new JObject(new JProperty("Workflow", JArray.Parse(Bare("workflow", All("workflow").Where(w => (int?)Fields(w)["job_type_id"] == id))))).ToString();
+                case "jobtype/createdefaultworkflows":
+                    Store("workflow", new JObject(new JProperty("Workflow", new JObject(new JProperty("job_type_id", id), new JProperty("name", "Default"), new JProperty("status", 0)))), 0);
+                    return Success(id);
+                case "jobtype/copyworkflow":
+                    int fromType = int.Parse(seg[1]);
+                    if (Get(type, fromType) == null) return NotFound;
+                    foreach (JObject workflow in All("workflow").Where(w => (int?)Fields(w)["job_type_id"] == fromType))
+                    {
+                        JObject copy = (JObject)workflow.DeepClone();
+                        Fields(copy)["job_type_id"] = id;
+                        Store("workflow", copy, 0);
+                    }
+                    return Success(id);
+                case "jobtype/secondaryjobtypes":
+                    if (method == "GET") return List(All(type).Where(t => Linked(Get(type, id), "secondary_ids", Id(t))));
+                    int sub = int.Parse(seg[1]);
+                    if (Get(type, sub) == null) return NotFound;
+                    if (method == "POST") Link(Get(type, id), "secondary_ids", sub);
+                    else if (Linked(Get(type, id), "secondary_ids", sub)) ((JArray)Get(type, id)["secondary_ids"]).Where(t => (int)t == sub).ToList().ForEach(t => t.Remove());
+                    else return NotFound;
+                    return Success(sub);
+                case "equipment/tasks":
+                case "site/tasks":
+                case "job/tasks":
+                    if (method == "POST") return Children(method, type + "task", type + "_id", id, data, null);
+                    return Tasks(type, id, t => true);
+                case "equipment/activetasks":
+                case "site/activetasks":
+                    return Tasks(type, id, t => !Complete(t));
+                case "equipment/tasksbyextref":
+                case "site/tasksbyextref":
+                case "job/tasksbyextref":
+                    return Tasks(type, id, t => (string)t["external_ref"] == seg[1]);
             }
             return NotFound;
         }
@@ -244,6 +386,80 @@ namespace ServiceStandIn
             JObject body = (JObject)data;
             body[Wrappers[childType]][key] = parentId;
             return Write(childType, body, (int?)body[Wrappers[childType]]["id"] ?? 0);
+        }
+
+        // an array posted beside a record's wrapper, each item numbered
+        IEnumerable<JObject> Posted(string type, int id, string name)
+        {
+            return (Get(type, id)[name] as JArray ?? new JArray()).Children<JObject>().Select((item, i) =>
+            {
+                JObject numbered = (JObject)item.DeepClone();
+                numbered["id"] = i + 1;
+                return numbered;
+            });
+        }
+
+        // a job's status changes and the change feed says so
+        string Status(int jobId, int status)
+        {
+            Fields(Get("job", jobId))["status_id"] = status;
+            Audit("JobStatus", jobId, status.ToString());
+            return Success(jobId);
+        }
+
+        void Audit(string kind, int recordId, string value)
+        {
+            Store("auditlog", new JObject(new JProperty("AuditLog", new JObject(new JProperty("type", kind), new JProperty("record_id", recordId),
+                new JProperty("value", value), new JProperty("user_id", 0), new JProperty("personnel_id", 0), new JProperty("reasoncode", ""), new JProperty("reasontext", "")))), 0);
+        }
+
+        // stands in for the service's PDF renderer: a one-page PDF that prints the record's fields
+        static byte[] Pdf(string title, JObject fields)
+        {
+            string text = title + ": " + string.Join(", ", fields.Properties().Select(p => p.Name + "=" + p.Value));
+            string escaped = text.Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)");
+            string stream = "BT /F1 10 Tf 20 400 Td (" + escaped + ") Tj ET";
+            string[] objects =
+            {
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Contents 4 0 R /Resources << /Font << /F1 5 0 R >> >> >>",
+                "<< /Length " + stream.Length + " >>\nstream\n" + stream + "\nendstream",
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>",
+            };
+            StringBuilder pdf = new StringBuilder("%PDF-1.4\n");
+            List<int> offsets = new List<int>();
+            for (int i = 0; i < objects.Length; i++)
+            {
+                offsets.Add(pdf.Length);
+                pdf.Append(i + 1).Append(" 0 obj\n").Append(objects[i]).Append("\nendobj\n");
+            }
+            int xref = pdf.Length;
+            pdf.Append("xref\n0 ").Append(objects.Length + 1).Append("\n0000000000 65535 f \n");
+            foreach (int offset in offsets) pdf.Append(offset.ToString("D10")).Append(" 00000 n \n");
+            pdf.Append("trailer\n<< /Size ").Append(objects.Length + 1).Append(" /Root 1 0 R >>\nstartxref\n").Append(xref).Append("\n%%EOF\n");
+            return Encoding.ASCII.GetBytes(pdf.ToString());
+        }
+
+        // the attributes attached to an equipment type, in their order
+        IEnumerable<JObject> TypeAttributes(int typeId)
+        {
+            return All("equipmenttypesequipmentattribute").Select(Fields).Where(l => (int?)l["equipment_type_id"] == typeId)
+                .OrderBy(l => (int?)l["order"] ?? 0).Select(l => Get("equipmentattribute", (int?)l["equipment_attribute_id"] ?? 0)).Where(a => a != null);
+        }
+
+        // an owner's tasks that pass the filter, or the service's "No records found"
+        string Tasks(string ownerType, int ownerId, Func<JObject, bool> which)
+        {
+            List<JObject> tasks = All(ownerType + "task").Where(t => (int?)Fields(t)[ownerType + "_id"] == ownerId && which(Fields(t))).ToList();
+            return tasks.Count == 0 ? NoRecords : List(tasks);
+        }
+
+        // a task is complete when its quantity is done, or when a task without quantity is ticked
+        static bool Complete(JObject task)
+        {
+            double quantity = (double?)task["quantity"] ?? 0, done = (double?)task["quantity_done"] ?? 0;
+            return (quantity > 0 && done >= quantity) || (quantity == 0 && done > 0);
         }
 
         // attribute values of an equipment or master equipment, bare, each with its attribute's reference
@@ -258,6 +474,22 @@ namespace ServiceStandIn
             })).ToString();
         }
 
+        // the answers posted with a job under "Question" become its job answers
+        void StoreAnswers(int jobId, JObject job)
+        {
+            JArray posted = job["Question"] as JArray;
+            if (posted == null) return;
+            job.Remove("Question");
+            foreach (JObject answer in posted.Children<JObject>())
+            {
+                answer["job_id"] = jobId;
+                JObject same = All("jobanswer").FirstOrDefault(r => (int?)Fields(r)["job_id"] == jobId && (int?)Fields(r)["job_question_id"] == (int?)answer["job_question_id"]);
+                JObject question = Get("jobquestion", (int?)answer["job_question_id"] ?? 0);
+                if (question != null) answer["external_ref"] = Fields(question)["external_ref"];
+                Store("jobanswer", new JObject(new JProperty("JobAnswer", answer)), same == null ? 0 : Id(same));
+            }
+        }
+
         // the values posted inside an equipment or master equipment become records of their own
         void StoreValues(string type, int ownerId)
         {
@@ -266,13 +498,17 @@ namespace ServiceStandIn
             JArray posted = owner[Wrappers[valueType]] as JArray;
             if (posted == null) return;
             owner.Remove(Wrappers[valueType]);
+            List<int> kept = new List<int>();
             foreach (JObject value in posted.Children<JObject>())
             {
                 value[key] = ownerId;
                 JObject same = All(valueType).FirstOrDefault(r => Id(r) == ((int?)value["id"] ?? -1)
                     || ((int?)Fields(r)[key] == ownerId && (int?)Fields(r)["equipment_attribute_id"] == (int?)value["equipment_attribute_id"]));
-                Store(valueType, new JObject(new JProperty(Wrappers[valueType], value)), same == null ? 0 : Id(same));
+                kept.Add(Store(valueType, new JObject(new JProperty(Wrappers[valueType], value)), same == null ? 0 : Id(same)));
             }
+            // the posted values are the owner's values now
+            foreach (JObject dropped in All(valueType).Where(r => (int?)Fields(r)[key] == ownerId && !kept.Contains(Id(r))))
+                Table(valueType).Remove(Id(dropped));
         }
 
         static bool Linked(JObject record, string name, int id)
@@ -289,6 +525,7 @@ namespace ServiceStandIn
 
         SortedDictionary<int, JObject> Table(string type)
         {
+            type = TableOf(type);
             SortedDictionary<int, JObject> table;
             if (!tables.TryGetValue(type, out table)) tables[type] = table = new SortedDictionary<int, JObject>();
             return table;
@@ -297,12 +534,12 @@ namespace ServiceStandIn
         public JObject Get(string type, int id)
         {
             JObject record;
-            return Table(type).TryGetValue(id, out record) ? record : null;
+            return Table(type).TryGetValue(id, out record) && record[Wrappers[type]] != null ? record : null;
         }
 
         public IEnumerable<JObject> All(string type)
         {
-            return Table(type).Values.ToList();
+            return Table(type).Values.Where(r => r[Wrappers[type]] != null).ToList();
         }
 
         static JObject Fields(JObject record)
@@ -343,7 +580,7 @@ namespace ServiceStandIn
             JObject record = id == 0 ? null : Get(type, id);
             if (record == null)
             {
-                if (id == 0) id = lastIds[type] = (lastIds.TryGetValue(type, out int last) ? last : 0) + 1;
+                if (id == 0) id = lastIds[TableOf(type)] = (lastIds.TryGetValue(TableOf(type), out int last) ? last : 0) + 1;
                 record = new JObject(new JProperty(wrapper, new JObject()));
                 Table(type)[id] = record;
             }
@@ -354,6 +591,10 @@ namespace ServiceStandIn
             }
             record[wrapper]["id"] = id;
             if (type == "equipment" || type == "masterequipment") StoreValues(type, id);
+            if (type == "job") StoreAnswers(id, record);
+            if (type == "jobreport") Audit("JobReport", id, (string)record[wrapper]["job_id"]);
+            // a master equipment's value is posted by itself with its owner as equipment_id
+            if (type == "masterequipmentattributevalue") record[wrapper]["master_equipment_id"] = record[wrapper]["equipment_id"] = record[wrapper]["master_equipment_id"] ?? record[wrapper]["equipment_id"];
             return id;
         }
 
