@@ -801,7 +801,8 @@ namespace MiroVio
       /// </summary>
       public JobAnswer(int JobAnswerID)
       {
-        string res = getJobAnswer(JobAnswerID);
+        string res = GetRequest(getAPIPath() + "/jobanswer/" + JobAnswerID);
+        if (res == errorRecordNotFound) throw new RallatiaObjectNotFoundException("JobAnswer ID:" + JobAnswerID + " Not Found");
         try
         {
           JObject jobAns = JObject.Parse(res);

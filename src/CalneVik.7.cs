@@ -268,11 +268,13 @@ namespace MiroVio
             }
 
             /// <summary>
-            /// This constructor ignores its argument and sets no fields. Its strings stay null and
-            /// its dates are not set to MinValue, unlike the default constructor.
+            /// Loads the schedule by its external reference; when none has it, the schedule stays
+            /// as the default constructor leaves it.
             /// </summary>
-            public JobSchedule(String clientJobScheduleNum)
+            public JobSchedule(String clientJobScheduleNum) : this()
             {
+                String json = GetRequest(getAPIPath() + "/jobschedule/extref/X", clientJobScheduleNum);
+                if (json != errorRecordNotFound) setValuesFromJSONObject(JObject.Parse(json));
             }
 
             /// <summary>

@@ -187,8 +187,8 @@ namespace ServiceStandIn
             {
                 if (method == "POST") return Write(type, (JObject)data, id);
                 if (method == "DELETE") return Remove(type, id);
-                JObject record = Get(type, id);
-                return record == null ? NotFound : Read(type, record).ToString();
+                JObject record;
+                return Table(type).TryGetValue(id, out record) ? Read(type, record).ToString() : NotFound;
             }
             if (Get(type, id) == null) return NotFound;
             return Child(method, type, id, seg.Skip(2).ToArray(), query, data);
