@@ -431,6 +431,7 @@ namespace MiroVio
                 catch (RallatiaObjectNotFoundException)
                 {
                     status = 0;
+                    codes = new List<ProductCode>();
                 }
                 catch (Exception e)
                 {

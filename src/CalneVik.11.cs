@@ -160,10 +160,9 @@ namespace MiroVio
 				this.personnel_detail_id = personnel_id;
 				this.product_id = product_id;
 				this.qty = quantity;
-				// A DateTime built with no arguments is DateTime.MinValue, so this overload always
-				// stamps "0001-01-01 00:00:00". Use the overload that takes date_created to record
-				// a real moment.
-				this.date_created = new DateTime().ToString("yyyy-MM-dd HH:mm:ss");
+				// This overload stamps the moment the movement is created; use the overload that
+				// takes date_created to record another.
+				this.date_created = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 				this.type = type;
 
 				// These defaults make sure no null string is ever serialised. The return value

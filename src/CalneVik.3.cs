@@ -765,10 +765,9 @@ namespace MiroVio
 
             for (int i = 0, n = arr.Count; i < n; i++)
             {
-                // Each element holds a "Timesheet" object, and that inner object is passed on. The
-                // reads below then look for a nested "Timesheet" inside it, so they succeed only
-                // if the response nests it twice.
-                JObject timesheetObj = (JObject)arr[i]["Timesheet"];
+                // Each element holds a "Timesheet" object beside its lists; the reads below take
+                // the fields from that "Timesheet" object.
+                JObject timesheetObj = (JObject)arr[i];
 
                 Timesheet timesheet = new Timesheet();
 
@@ -826,9 +825,8 @@ namespace MiroVio
                     expense.description = getJSONObjectString(expenseObj, "TimesheetExpense", "description");
                     expense.notes = getJSONObjectString(expenseObj, "TimesheetExpense", "notes");
                     expense.supplier = getJSONObjectString(expenseObj, "TimesheetExpense", "supplier");
-                    // The amount is read as an integer, so a fractional value such as 12.50 fails
-                    // conversion and gives -1.
-                    expense.amount = getJSONObjectInt(expenseObj, "TimesheetExpense", "amount");
+                    // The amount is read as a decimal, so 12.50 stays 12.50.
+                    expense.amount = (double)getJSONObjectDec(expenseObj, "TimesheetExpense", "amount");
                     expense.photo = getJSONObjectString(expenseObj, "TimesheetExpense", "photo");
                     expense.created = getJSONObjectDateTime(expenseObj, "TimesheetExpense", "created");
                     expense.modified = getJSONObjectDateTime(expenseObj, "TimesheetExpense", "modified");

@@ -34,7 +34,8 @@ namespace ServiceStandIn
             {"sitetask","SiteTask"}, {"jobtask","JobTask"}, {"formbuilder","FormBuilder"},
             {"job","Job"}, {"jobschedulequestion","JobScheduleQuestion"}, {"jobschedulelog","JobScheduleLog"}, {"auditlog","AuditLog"}, {"jobschedule","JobSchedule"}, {"jobanswer","JobAnswer"}, {"jobquestion","JobQuestion"},
             {"jobtype","JobType"}, {"jobreport","JobReport"}, {"jobpriority","JobPriority"},
-            {"personneldetail","PersonnelDetail"}, {"product","Product"}, {"store","Store"},
+            {"personneldetail","PersonnelDetail"}, {"personnellocation","PersonnelLocation"}, {"loneworker","LoneWorker"},
+            {"stockmovement","StockMovement"}, {"productcode","ProductCode"}, {"promptoption","PromptOption"}, {"product","Product"}, {"store","Store"},
             {"prompttype","PromptType"}, {"timesheet","Timesheet"}, {"workflow","Workflow"},
             {"worksection","WorkSection"}, {"reportquestion","ReportQuestion"}, {"entityquestion","EntityQuestion"},
             {"workbook","Workbook"}, {"workbookcode","WorkbookCode"}, {"worklocation","Worklocation"},
@@ -45,6 +46,14 @@ namespace ServiceStandIn
         {
             {"customer","name"}, {"site","name"}, {"contact","last_name"},
         };
+
+        /// The first day of the timesheet week, the connector version that clients should run and
+        /// that version's zip file: the service's own settings, given at start.
+        public int TimesheetFirstDay = 1;
+        public string ConnectorTargetVersion = "";
+        public byte[] ConnectorZip = new byte[0];
+        /// The connector version that a client last reported.
+        public string ConnectorVersion;
 
         readonly int clientId;
         readonly string key;
@@ -144,7 +153,7 @@ namespace ServiceStandIn
             return null;
         }
 
-        static readonly HashSet<string> Specials = new HashSet<string> { "findsite", "saveentityanswer", "jobpriorities", "jobreportanswers", "jobreportitem", "listnewjobreportsauditlogid" };
+        static readonly HashSet<string> Specials = new HashSet<string> { "findsite", "saveentityanswer", "prompttype", "prompts", "connectorversion", "jobpriorities", "jobreportanswers", "jobreportitem", "listnewjobreportsauditlogid" };
 
         // job schedule questions are job questions of their own wrapper: both are read at /jobquestion/{id}
         static string TableOf(string type)
@@ -213,6 +222,21 @@ namespace ServiceStandIn
                     return withItem == null ? NotFound : new JObject(new JProperty("JobReport", new JObject(new JProperty("id", Id(withItem))))).ToString();
                 case "listnewjobreportsauditlogid":
                     return Bare("auditlog", All("auditlog").Where(r => Id(r) > int.Parse(seg[1])));
+                case "prompttype":
+                    JObject promptType = All("prompttype").FirstOrDefault(r => (string)Fields(r)["module"] == seg[1] && (string)Fields(r)["name"] == seg[2]);
+                    if (method == "GET") return promptType == null ? NotFound : promptType.ToString();
+                    Fields((JObject)data)["module"] = seg[1];
+                    Fields((JObject)data)["name"] = seg[2];
+                    return Write("prompttype", (JObject)data, promptType == null ? 0 : Id(promptType));
+                case "prompts":
+                    JObject options = All("prompttype").FirstOrDefault(r => (string)Fields(r)["module"] == seg[1] && (string)Fields(r)["name"] == seg[2]);
+                    if (options == null) return NotFound;
+                    return new JArray(((JArray)Fields(options)["PromptOption"] ?? new JArray()).Select(o => new JObject(new JProperty("PromptOption", o)))).ToString();
+                case "connectorversion":
+                    if (seg.Length > 1) return new JObject(new JProperty("ZIP", Convert.ToBase64String(ConnectorZip))).ToString();
+                    if (method == "GET") return new JObject(new JProperty("targetversion", ConnectorTargetVersion)).ToString();
+                    ConnectorVersion = (string)data["versionnumber"];
+                    return Success(0);
                 case "saveentityanswer":
                     JObject owner = Get(seg[1].ToLowerInvariant(), int.Parse(seg[2]));
                     if (owner == null || Get("entityquestion", int.Parse(seg[3])) == null) return NotFound;
@@ -236,8 +260,44 @@ namespace ServiceStandIn
                         Store("equipment", new JObject(new JProperty("Equipment", fields)), (int)fields["id"]);
                     }
                     return Success(0);
+                case "personneldetail/location":
+                    return Bare("personnellocation", All("personnellocation"));
+                case "personneldetail/loneworker":
+                    return Bare("loneworker", All("loneworker"));
+                case "personneldetail/jobs":
+                    return new JArray(All("jobschedule").Select(Fields).Where(v => ((int?)v["personnel_id"] ?? 0) > 0).Select(v => new JObject(
+                        new JProperty("personnel_detail_id", v["personnel_id"]), new JProperty("job_schedule_id", v["id"]),
+                        new JProperty("job_id", v["job_id"]), new JProperty("status_id", v["status_id"])))).ToString();
+                case "personneldetail/route":
+                    return List(All("personneldetail").Where(r => (Fields(r)["routes"] as JArray ?? new JArray()).Any(o => (string)o["prompt_option_id"] == seg[1])));
+                case "equipment/route":
+                    return List(All("equipment").Where(r => (string)Fields(r)["route_id"] == seg[1]));
+                case "timesheet/first_day":
+                    return new JObject(new JProperty("first_day", TimesheetFirstDay)).ToString();
             }
+            if (type == "timesheet") return List(All("timesheet").Where(r => (string)Fields(r)["date"] == seg[0]));
+            if (type == "stockmovement") return Movements(int.Parse(seg[0]), data);
             return NotFound;
+        }
+
+        // stock movements into a store: an absolute one sets the product's level, a relative one adds to it
+        string Movements(int storeId, JToken data)
+        {
+            JObject store = Get("store", storeId);
+            if (store == null) return NotFound;
+            JArray movements = data as JArray ?? new JArray(data);
+            if (movements.Count == 0) return Error("No records changed");
+            JObject levels = (JObject)(store["Levels"] ?? (store["Levels"] = new JObject()));
+            foreach (JObject movement in movements.Children<JObject>())
+            {
+                JObject m = (JObject)movement["StockMovement"];
+                string product = (string)m["product_id"];
+                int qty = (int)m["qty"];
+                levels[product] = (string)m["type"] == "absolute" ? Math.Abs(qty) : ((int?)levels[product] ?? 0) + qty;
+                m["store_id"] = storeId;
+                Store("stockmovement", movement, 0);
+            }
+            return Success(storeId);
         }
 
         // /{type}/{id}/{child}...: what is held under a record
@@ -363,6 +423,44 @@ namespace ServiceStandIn
                     else if (Linked(Get(type, id), "secondary_ids", sub)) ((JArray)Get(type, id)["secondary_ids"]).Where(t => (int)t == sub).ToList().ForEach(t => t.Remove());
                     else return NotFound;
                     return Success(sub);
+                case "personneldetail/routes":
+                    if (method == "GET") return (Fields(Get(type, id))["routes"] ?? new JArray()).ToString();
+                    Fields(Get(type, id))["routes"] = data["PersonnelOption"];
+                    return Success(id);
+                case "personneldetail/location":
+                case "personneldetail/reset_password":
+                    Fields(Get(type, id)).Merge(data["PersonnelDetail"] ?? data);
+                    if (data["location_poke"] != null) Fields(Get(type, id))["location_poked"] = Now();
+                    return Success(id);
+                case "personneldetail/lone_worker":
+                    string lone = (string)data["lone_worker_enabled"] == "yes" ? "enabled" : (string)data["lone_worker_enabled"] == "no" ? "disabled"
+                        : data["lone_worker_resettimer"] != null ? "timer reset" : "temporarily disabled";
+                    JObject worker = All("loneworker").FirstOrDefault(r => (int?)Fields(r)["personnel_detail_id"] == id);
+                    Store("loneworker", new JObject(new JProperty("LoneWorker", new JObject(new JProperty("personnel_detail_id", id),
+                        new JProperty("lone_status", lone), new JProperty("lone_timestamp", Now())))), worker == null ? 0 : Id(worker));
+                    return Success(id);
+                case "personneldetail/toggle_mobile_user":
+                    Fields(Get(type, id))["mobile_user"] = (int)data;
+                    return Success(id);
+                case "personneldetail/cancelvisits":
+                case "personneldetail/deletevisits":
+                    foreach (JObject visit in All("jobschedule").Where(v => (int?)Fields(v)["personnel_id"] == id && !Finished.Contains((int?)Fields(v)["status_id"] ?? 0)
+                        && (seg.Length == 1 || (string)Fields(v)["job_type_id"] == seg[1])))
+                    {
+                        if (child == "deletevisits") Remove("jobschedule", Id(visit));
+                        else Fields(visit)["status_id"] = 10;
+                    }
+                    return Success(id);
+                case "store/products":
+                    if (method == "DELETE") Get(type, id).Remove("Levels");
+                    return method == "DELETE" ? Success(id) : (Get(type, id)["Levels"] ?? new JObject()).ToString();
+                case "store/product":
+                    JToken level = Get(type, id)["Levels"]?[seg[1]];
+                    return level == null ? NotFound : new JObject(new JProperty("product_id", int.Parse(seg[1])), new JProperty("qty", level)).ToString();
+                case "timesheet/exported":
+                    Fields(Get(type, id))["exported"] = 1;
+                    Fields(Get(type, id))["export_date"] = Now();
+                    return Success(id);
                 case "equipment/tasks":
                 case "site/tasks":
                 case "job/tasks":
@@ -386,6 +484,11 @@ namespace ServiceStandIn
             JObject body = (JObject)data;
             body[Wrappers[childType]][key] = parentId;
             return Write(childType, body, (int?)body[Wrappers[childType]]["id"] ?? 0);
+        }
+
+        static string Now()
+        {
+            return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
         }
 
         // an array posted beside a record's wrapper, each item numbered
@@ -474,6 +577,14 @@ namespace ServiceStandIn
             })).ToString();
         }
 
+        // items posted without an id get the next id of their kind
+        void Number(JArray items, string kind)
+        {
+            if (items == null) return;
+            foreach (JObject item in items.Children<JObject>().Where(i => ((int?)i["id"] ?? 0) == 0))
+                item["id"] = lastIds[kind] = (lastIds.TryGetValue(kind, out int last) ? last : 0) + 1;
+        }
+
         // the answers posted with a job under "Question" become its job answers
         void StoreAnswers(int jobId, JObject job)
         {
@@ -557,9 +668,10 @@ namespace ServiceStandIn
             return All(type).FirstOrDefault(r => extref != null && (string)Fields(r)["external_ref"] == extref);
         }
 
+        // a product by its main code or one of its other codes
         JObject FindCode(string type, string code)
         {
-            return null;
+            return All(type).FirstOrDefault(r => (string)Fields(r)["product_code"] == code || (r["ProductCode"] as JArray ?? new JArray()).Any(c => (string)c["product_code"] == code));
         }
 
         /// The create path of the service's other clients (the mobile app, the office): stores a
@@ -592,6 +704,8 @@ namespace ServiceStandIn
             record[wrapper]["id"] = id;
             if (type == "equipment" || type == "masterequipment") StoreValues(type, id);
             if (type == "job") StoreAnswers(id, record);
+            if (type == "product") Number(record["ProductCode"] as JArray, "productcode");
+            if (type == "prompttype") Number(record[wrapper]["PromptOption"] as JArray, "promptoption");
             if (type == "jobreport") Audit("JobReport", id, (string)record[wrapper]["job_id"]);
             // a master equipment's value is posted by itself with its owner as equipment_id
             if (type == "masterequipmentattributevalue") record[wrapper]["master_equipment_id"] = record[wrapper]["equipment_id"] = record[wrapper]["master_equipment_id"] ?? record[wrapper]["equipment_id"];
@@ -617,7 +731,13 @@ namespace ServiceStandIn
         // a record as its loader reads it
         JObject Read(string type, JObject record)
         {
-            return record;
+            if (type != "product") return record;
+            // a product's own code comes back as its main code, before the others
+            JObject product = (JObject)record.DeepClone();
+            JArray codes = new JArray(new JObject(new JProperty("id", 0), new JProperty("main_code", 1), new JProperty("product_code", Fields(record)["product_code"])));
+            foreach (JToken code in record["ProductCode"] as JArray ?? new JArray()) codes.Add(code);
+            product["ProductCode"] = codes;
+            return product;
         }
 
         static string List(IEnumerable<JObject> records)
