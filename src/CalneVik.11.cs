@@ -955,7 +955,7 @@ namespace MiroVio
 				return true;
 			}
 
-			private int Save()
+			public int Save()
 			{
 				// With id 0 the path ends in "/workflow/0". The new id is then taken from the
 				// response.

@@ -485,7 +485,7 @@ namespace MiroVio
                             new JProperty("id", id)
                             , new JProperty("name", name)
                             , new JProperty("created", created)
-                            , new JProperty("modifed", modified)
+                            , new JProperty("modified", modified)
                             , new JProperty("status", status)   
                             , new JProperty("external_ref", external_ref)
 

@@ -276,6 +276,7 @@ namespace ServiceStandIn
                     return new JObject(new JProperty("first_day", TimesheetFirstDay)).ToString();
             }
             if (type == "timesheet") return List(All("timesheet").Where(r => (string)Fields(r)["date"] == seg[0]));
+            if (type == "entityquestion") return List(All("entityquestion").Where(r => (string)Fields(r)["entity_type"] == seg[0]));
             if (type == "stockmovement") return Movements(int.Parse(seg[0]), data);
             return NotFound;
         }
@@ -342,7 +343,7 @@ namespace ServiceStandIn
                     return new JObject(new JProperty("EquipmentType", new JObject(new JProperty("id", id))),
                         new JProperty("EquipmentAttribute", JArray.Parse(Bare("equipmentattribute", TypeAttributes(id))))).ToString();
                 case "equipmenttype/equipmenttypequestions":
-                    return Children(method, "equipmenttypequestion", "equipment_type_id", id, data, (t, r) => new JObject(new JProperty(Wrappers[t], JArray.Parse(Bare(t, r)))).ToString());
+                    return Children(method, "equipmenttypequestion", "equipment_type_id", id, data, Grouped);
                 case "equipmenttype/copy":
                     int from = int.Parse(seg[1]);
                     if (Get(type, from) == null) return NotFound;
@@ -401,7 +402,7 @@ namespace ServiceStandIn
                 case "jobtype/schedulequestionlist":
                     return Children(method, "jobschedulequestion", "job_type_id", id, data, Bare);
                 case "jobtype/workflows":
-                    return new JObject(new JProperty("Workflow", JArray.Parse(Bare("workflow", All("workflow").Where(w => (int?)Fields(w)["job_type_id"] == id))))).ToString();
+                    return Grouped("workflow", All("workflow").Where(w => (int?)Fields(w)["job_type_id"] == id));
                 case "jobtype/createdefaultworkflows":
                     Store("workflow", new JObject(new JProperty("Workflow", new JObject(new JProperty("job_type_id", id), new JProperty("name", "Default"), new JProperty("status", 0)))), 0);
                     return Success(id);
@@ -423,6 +424,22 @@ namespace ServiceStandIn
                     else if (Linked(Get(type, id), "secondary_ids", sub)) ((JArray)Get(type, id)["secondary_ids"]).Where(t => (int)t == sub).ToList().ForEach(t => t.Remove());
                     else return NotFound;
                     return Success(sub);
+                case "workflow/sections":
+                    return Children(method, "worksection", "workflow_id", id, data, Grouped);
+                case "worksection/questions":
+                    return Children(method, "reportquestion", "work_section_id", id, data, Grouped);
+                case "workbook/codes":
+                    if (method == "GET") return Grouped("workbookcode", All("workbookcode").Where(c => (int?)Fields(c)["workbook_id"] == id));
+                    foreach (JObject code in ((JArray)data["WorkbookCodes"]).Children<JObject>())
+                    {
+                        string codeWritten = Children(method, "workbookcode", "workbook_id", id, code, null);
+                        if (Written(codeWritten) == 0) return codeWritten;
+                    }
+                    return Success(id);
+                case "workbook/code":
+                    if (method == "POST") return Children(method, "workbookcode", "workbook_id", id, data, null);
+                    JObject byCode = All("workbookcode").FirstOrDefault(c => (int?)Fields(c)["workbook_id"] == id && (string)Fields(c)["code"] == seg[1]);
+                    return byCode == null ? NotFound : byCode.ToString();
                 case "personneldetail/routes":
                     if (method == "GET") return (Fields(Get(type, id))["routes"] ?? new JArray()).ToString();
                     Fields(Get(type, id))["routes"] = data["PersonnelOption"];
@@ -749,6 +766,12 @@ namespace ServiceStandIn
         static string Bare(string type, IEnumerable<JObject> records)
         {
             return new JArray(records.Select(r => (JObject)Fields(r).DeepClone())).ToString();
+        }
+
+        // records without their wrapper, listed under the wrapper's name
+        static string Grouped(string type, IEnumerable<JObject> records)
+        {
+            return new JObject(new JProperty(Wrappers[type], JArray.Parse(Bare(type, records)))).ToString();
         }
 
         static int Written(string reply)
