@@ -312,10 +312,7 @@ namespace ServiceStandIn
                     int siteId = seg.Length > 1 ? int.Parse(seg[1]) : 0;
                     if (method == "DELETE")
                     {
-                        JObject linked = Get("site", siteId);
-                        if (linked == null || !Linked(linked, "customer_ids", id)) return NotFound;
-                        ((JArray)linked["customer_ids"]).Where(t => (int)t == id).ToList().ForEach(t => t.Remove());
-                        return Success(siteId);
+                        return Unlink(Get("site", siteId), "customer_ids", id) ? Success(siteId) : NotFound;
                     }
                     string written = Write("site", (JObject)data, siteId);
                     int savedSite = Written(written);
@@ -347,13 +344,8 @@ namespace ServiceStandIn
                 case "equipmenttype/copy":
                     int from = int.Parse(seg[1]);
                     if (Get(type, from) == null) return NotFound;
-                    foreach (string copied in new[] { "equipmenttypesequipmentattribute", "equipmenttypequestion" })
-                        foreach (JObject r in All(copied).Where(r => (int?)Fields(r)["equipment_type_id"] == from))
-                        {
-                            JObject copy = (JObject)r.DeepClone();
-                            Fields(copy)["equipment_type_id"] = id;
-                            Store(copied, copy, 0);
-                        }
+                    Copy("equipmenttypesequipmentattribute", "equipment_type_id", from, id);
+                    Copy("equipmenttypequestion", "equipment_type_id", from, id);
                     return Success(id);
                 case "job/answer":
                     return List(All("jobanswer").Where(r => (int?)Fields(r)["job_id"] == id));
@@ -409,20 +401,14 @@ namespace ServiceStandIn
                 case "jobtype/copyworkflow":
                     int fromType = int.Parse(seg[1]);
                     if (Get(type, fromType) == null) return NotFound;
-                    foreach (JObject workflow in All("workflow").Where(w => (int?)Fields(w)["job_type_id"] == fromType))
-                    {
-                        JObject copy = (JObject)workflow.DeepClone();
-                        Fields(copy)["job_type_id"] = id;
-                        Store("workflow", copy, 0);
-                    }
+                    Copy("workflow", "job_type_id", fromType, id);
                     return Success(id);
                 case "jobtype/secondaryjobtypes":
                     if (method == "GET") return List(All(type).Where(t => Linked(Get(type, id), "secondary_ids", Id(t))));
                     int sub = int.Parse(seg[1]);
                     if (Get(type, sub) == null) return NotFound;
                     if (method == "POST") Link(Get(type, id), "secondary_ids", sub);
-                    else if (Linked(Get(type, id), "secondary_ids", sub)) ((JArray)Get(type, id)["secondary_ids"]).Where(t => (int)t == sub).ToList().ForEach(t => t.Remove());
-                    else return NotFound;
+                    else if (!Unlink(Get(type, id), "secondary_ids", sub)) return NotFound;
                     return Success(sub);
                 case "workflow/sections":
                     return Children(method, "worksection", "workflow_id", id, data, Grouped);
@@ -647,6 +633,24 @@ namespace ServiceStandIn
         static void Link(JObject record, string name, int id)
         {
             if (!Linked(record, name, id)) ((JArray)(record[name] ?? (record[name] = new JArray()))).Add(id);
+        }
+
+        static bool Unlink(JObject record, string name, int id)
+        {
+            if (!Linked(record, name, id)) return false;
+            ((JArray)record[name]).Where(t => (int)t == id).ToList().ForEach(t => t.Remove());
+            return true;
+        }
+
+        // copies the records of one owner to another
+        void Copy(string type, string key, int from, int to)
+        {
+            foreach (JObject record in All(type).Where(r => (int?)Fields(r)[key] == from))
+            {
+                JObject copy = (JObject)record.DeepClone();
+                Fields(copy)[key] = to;
+                Store(type, copy, 0);
+            }
         }
 
         // ---- the store ----
