@@ -330,7 +330,7 @@ namespace ServiceStandIn
                     return Values("masterequipmentattributevalue", "master_equipment_id", id);
                 case "equipmenttype/equipmentattributes":
                     if (method != "DELETE") return Children(method, "equipmenttypesequipmentattribute", "equipment_type_id", id, data, (t, r) => List(r));
-                    JObject link = All("equipmenttypesequipmentattribute").FirstOrDefault(r => (int?)Fields(r)["equipment_type_id"] == id && (string)Fields(r)["equipment_attribute_id"] == seg[1]);
+                    JObject link = Under("equipmenttypesequipmentattribute", "equipment_type_id", id).FirstOrDefault(r => (string)Fields(r)["equipment_attribute_id"] == seg[1]);
                     return link == null ? NotFound : Remove("equipmenttypesequipmentattribute", Id(link));
                 case "equipmenttype/equipmenttypeattributes":
                     return List(TypeAttributes(id));
@@ -348,7 +348,7 @@ namespace ServiceStandIn
                     Copy("equipmenttypequestion", "equipment_type_id", from, id);
                     return Success(id);
                 case "job/answer":
-                    return List(All("jobanswer").Where(r => (int?)Fields(r)["job_id"] == id));
+                    return List(Under("jobanswer", "job_id", id));
                 case "job/equipment":
                     return new JArray(Posted(type, id, "Equipment").Select(e => new JObject(new JProperty("EquipmentJob", new JObject(
                         new JProperty("equipment_id", e["equipment_id"]), new JProperty("equipment_checked", e["value"]),
@@ -364,16 +364,16 @@ namespace ServiceStandIn
                 case "job/cancelvisits":
                 case "job/deletevisits":
                 case "job/redownloadvisits":
-                    foreach (JObject visit in All("jobschedule").Where(v => (int?)Fields(v)["job_id"] == id && !Finished.Contains((int?)Fields(v)["status_id"] ?? 0)))
+                    foreach (JObject visit in Under("jobschedule", "job_id", id).Where(v => !Finished.Contains((int?)Fields(v)["status_id"] ?? 0)))
                     {
                         if (child == "deletevisits") Remove("jobschedule", Id(visit));
                         else Fields(visit)["status_id"] = child == "cancelvisits" ? 10 : 2;
                     }
                     return Success(id);
                 case "job/reports":
-                    return List(All("jobreport").Where(r => (int?)Fields(r)["job_id"] == id));
+                    return List(Under("jobreport", "job_id", id));
                 case "job/schedules":
-                    return List(All("jobschedule").Where(r => (int?)Fields(r)["job_id"] == id));
+                    return List(Under("jobschedule", "job_id", id));
                 case "job/pdf":
                 case "job/pdfs":
                 case "jobreport/pdf":
@@ -394,7 +394,7 @@ namespace ServiceStandIn
                 case "jobtype/schedulequestionlist":
                     return Children(method, "jobschedulequestion", "job_type_id", id, data, Bare);
                 case "jobtype/workflows":
-                    return Grouped("workflow", All("workflow").Where(w => (int?)Fields(w)["job_type_id"] == id));
+                    return Grouped("workflow", Under("workflow", "job_type_id", id));
                 case "jobtype/createdefaultworkflows":
                     Store("workflow", new JObject(new JProperty("Workflow", new JObject(new JProperty("job_type_id", id), new JProperty("name", "Default"), new JProperty("status", 0)))), 0);
                     return Success(id);
@@ -415,7 +415,7 @@ namespace ServiceStandIn
                 case "worksection/questions":
                     return Children(method, "reportquestion", "work_section_id", id, data, Grouped);
                 case "workbook/codes":
-                    if (method == "GET") return Grouped("workbookcode", All("workbookcode").Where(c => (int?)Fields(c)["workbook_id"] == id));
+                    if (method == "GET") return Grouped("workbookcode", Under("workbookcode", "workbook_id", id));
                     foreach (JObject code in ((JArray)data["WorkbookCodes"]).Children<JObject>())
                     {
                         string codeWritten = Children(method, "workbookcode", "workbook_id", id, code, null);
@@ -424,7 +424,7 @@ namespace ServiceStandIn
                     return Success(id);
                 case "workbook/code":
                     if (method == "POST") return Children(method, "workbookcode", "workbook_id", id, data, null);
-                    JObject byCode = All("workbookcode").FirstOrDefault(c => (int?)Fields(c)["workbook_id"] == id && (string)Fields(c)["code"] == seg[1]);
+                    JObject byCode = Under("workbookcode", "workbook_id", id).FirstOrDefault(c => (string)Fields(c)["code"] == seg[1]);
                     return byCode == null ? NotFound : byCode.ToString();
                 case "personneldetail/routes":
                     if (method == "GET") return (Fields(Get(type, id))["routes"] ?? new JArray()).ToString();
@@ -438,7 +438,7 @@ namespace ServiceStandIn
                 case "personneldetail/lone_worker":
                     string lone = (string)data["lone_worker_enabled"] == "yes" ? "enabled" : (string)data["lone_worker_enabled"] == "no" ? "disabled"
                         : data["lone_worker_resettimer"] != null ? "timer reset" : "temporarily disabled";
-                    JObject worker = All("loneworker").FirstOrDefault(r => (int?)Fields(r)["personnel_detail_id"] == id);
+                    JObject worker = Under("loneworker", "personnel_detail_id", id).FirstOrDefault();
                     Store("loneworker", new JObject(new JProperty("LoneWorker", new JObject(new JProperty("personnel_detail_id", id),
                         new JProperty("lone_status", lone), new JProperty("lone_timestamp", Now())))), worker == null ? 0 : Id(worker));
                     return Success(id);
@@ -447,7 +447,7 @@ namespace ServiceStandIn
                     return Success(id);
                 case "personneldetail/cancelvisits":
                 case "personneldetail/deletevisits":
-                    foreach (JObject visit in All("jobschedule").Where(v => (int?)Fields(v)["personnel_id"] == id && !Finished.Contains((int?)Fields(v)["status_id"] ?? 0)
+                    foreach (JObject visit in Under("jobschedule", "personnel_id", id).Where(v => !Finished.Contains((int?)Fields(v)["status_id"] ?? 0)
                         && (seg.Length == 1 || (string)Fields(v)["job_type_id"] == seg[1])))
                     {
                         if (child == "deletevisits") Remove("jobschedule", Id(visit));
@@ -483,7 +483,7 @@ namespace ServiceStandIn
         // a list held by a foreign key: GET lists the children in the given shape, POST writes one under the parent
         string Children(string method, string childType, string key, int parentId, JToken data, Func<string, IEnumerable<JObject>, string> shape)
         {
-            if (method == "GET") return shape(childType, All(childType).Where(r => (int?)Fields(r)[key] == parentId));
+            if (method == "GET") return shape(childType, Under(childType, key, parentId));
             JObject body = (JObject)data;
             body[Wrappers[childType]][key] = parentId;
             return Write(childType, body, (int?)body[Wrappers[childType]]["id"] ?? 0);
@@ -557,7 +557,7 @@ namespace ServiceStandIn
         // an owner's tasks that pass the filter, or the service's "No records found"
         string Tasks(string ownerType, int ownerId, Func<JObject, bool> which)
         {
-            List<JObject> tasks = All(ownerType + "task").Where(t => (int?)Fields(t)[ownerType + "_id"] == ownerId && which(Fields(t))).ToList();
+            List<JObject> tasks = Under(ownerType + "task", ownerType + "_id", ownerId).Where(t => which(Fields(t))).ToList();
             return tasks.Count == 0 ? NoRecords : List(tasks);
         }
 
@@ -597,7 +597,7 @@ namespace ServiceStandIn
             foreach (JObject answer in posted.Children<JObject>())
             {
                 answer["job_id"] = jobId;
-                JObject same = All("jobanswer").FirstOrDefault(r => (int?)Fields(r)["job_id"] == jobId && (int?)Fields(r)["job_question_id"] == (int?)answer["job_question_id"]);
+                JObject same = Under("jobanswer", "job_id", jobId).FirstOrDefault(r => (int?)Fields(r)["job_question_id"] == (int?)answer["job_question_id"]);
                 JObject question = Get("jobquestion", (int?)answer["job_question_id"] ?? 0);
                 if (question != null) answer["external_ref"] = Fields(question)["external_ref"];
                 Store("jobanswer", new JObject(new JProperty("JobAnswer", answer)), same == null ? 0 : Id(same));
@@ -621,8 +621,14 @@ namespace ServiceStandIn
                 kept.Add(Store(valueType, new JObject(new JProperty(Wrappers[valueType], value)), same == null ? 0 : Id(same)));
             }
             // the posted values are the owner's values now
-            foreach (JObject dropped in All(valueType).Where(r => (int?)Fields(r)[key] == ownerId && !kept.Contains(Id(r))))
+            foreach (JObject dropped in Under(valueType, key, ownerId).Where(r => !kept.Contains(Id(r))))
                 Table(valueType).Remove(Id(dropped));
+        }
+
+        // the records of a type whose key names the owner
+        IEnumerable<JObject> Under(string type, string key, int ownerId)
+        {
+            return All(type).Where(r => (int?)Fields(r)[key] == ownerId);
         }
 
         static bool Linked(JObject record, string name, int id)
@@ -645,7 +651,7 @@ namespace ServiceStandIn
         // copies the records of one owner to another
         void Copy(string type, string key, int from, int to)
         {
-            foreach (JObject record in All(type).Where(r => (int?)Fields(r)[key] == from))
+            foreach (JObject record in Under(type, key, from))
             {
                 JObject copy = (JObject)record.DeepClone();
                 Fields(copy)[key] = to;
