@@ -171,7 +171,7 @@ namespace ServiceStandIn
             bool plural = !Wrappers.ContainsKey(first) && !Specials.Contains(first);
             string special = Special(method, first, seg, query, data);
             if (special != null) return special;
-            if (plural && seg.Length > 1) return Collection(method, type, seg.Skip(1).ToArray(), query, data);
+            if (plural && seg.Length > 1) return Collection(method, type, seg.Skip(1).ToArray(), data);
             if (seg.Length == 1)
             {
                 if (method == "POST" && plural) return Write(type, (JObject)data, 0);
@@ -188,7 +188,7 @@ namespace ServiceStandIn
                 JObject byRef = Find(type, query["extref"] ?? seg[2]);
                 if (byRef == null) return NotFound;
                 if (seg.Length == 3) return Read(type, byRef).ToString();
-                return Child(method, type, Id(byRef), seg.Skip(3).ToArray(), query, data);
+                return Child(method, type, Id(byRef), seg.Skip(3).ToArray(), data);
             }
             int id;
             if (!int.TryParse(seg[1], out id)) return NotFound;
@@ -200,7 +200,7 @@ namespace ServiceStandIn
                 return Table(type).TryGetValue(id, out record) ? Read(type, record).ToString() : NotFound;
             }
             if (Get(type, id) == null) return NotFound;
-            return Child(method, type, id, seg.Skip(2).ToArray(), query, data);
+            return Child(method, type, id, seg.Skip(2).ToArray(), data);
         }
 
         // routes that are not a record type's own
@@ -223,13 +223,13 @@ namespace ServiceStandIn
                 case "listnewjobreportsauditlogid":
                     return Bare("auditlog", All("auditlog").Where(r => Id(r) > int.Parse(seg[1])));
                 case "prompttype":
-                    JObject promptType = All("prompttype").FirstOrDefault(r => (string)Fields(r)["module"] == seg[1] && (string)Fields(r)["name"] == seg[2]);
+                    JObject promptType = PromptType(seg[1], seg[2]);
                     if (method == "GET") return promptType == null ? NotFound : promptType.ToString();
                     Fields((JObject)data)["module"] = seg[1];
                     Fields((JObject)data)["name"] = seg[2];
                     return Write("prompttype", (JObject)data, promptType == null ? 0 : Id(promptType));
                 case "prompts":
-                    JObject options = All("prompttype").FirstOrDefault(r => (string)Fields(r)["module"] == seg[1] && (string)Fields(r)["name"] == seg[2]);
+                    JObject options = PromptType(seg[1], seg[2]);
                     if (options == null) return NotFound;
                     return new JArray(((JArray)Fields(options)["PromptOption"] ?? new JArray()).Select(o => new JObject(new JProperty("PromptOption", o)))).ToString();
                 case "connectorversion":
@@ -247,8 +247,14 @@ namespace ServiceStandIn
             return null;
         }
 
+        // prompt types are named by their module and name
+        JObject PromptType(string module, string name)
+        {
+            return All("prompttype").FirstOrDefault(r => (string)Fields(r)["module"] == module && (string)Fields(r)["name"] == name);
+        }
+
         // /{types}/...: what is asked of a whole record type
-        string Collection(string method, string type, string[] seg, NameValueCollection query, JToken data)
+        string Collection(string method, string type, string[] seg, JToken data)
         {
             switch (type + "/" + seg[0].ToLowerInvariant())
             {
@@ -302,7 +308,7 @@ namespace ServiceStandIn
         }
 
         // /{type}/{id}/{child}...: what is held under a record
-        string Child(string method, string type, int id, string[] seg, NameValueCollection query, JToken data)
+        string Child(string method, string type, int id, string[] seg, JToken data)
         {
             string child = seg[0].ToLowerInvariant();
             switch (type + "/" + child)
