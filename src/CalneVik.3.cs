@@ -771,12 +771,13 @@ namespace MiroVio
 
                 Timesheet timesheet = new Timesheet();
 
+                // Set while id is still 0, so that reading does not post the exported flag.
+                timesheet.exported = (getJSONObjectInt(timesheetObj, "Timesheet", "exported") == 1);
                 timesheet.id = getJSONObjectInt(timesheetObj, "Timesheet", "id");
                 timesheet.personnel_detail_id = getJSONObjectInt(timesheetObj, "Timesheet", "personnel_detail_id");
                 timesheet.date = getJSONObjectDate(timesheetObj, "Timesheet", "date");
                 timesheet.complete = (getJSONObjectInt(timesheetObj, "Timesheet", "complete") == 1);
                 timesheet.approved = (getJSONObjectInt(timesheetObj, "Timesheet", "approved") == 1);
-                timesheet.exported = (getJSONObjectInt(timesheetObj, "Timesheet", "exported") == 1);
                 timesheet.export_date = getJSONObjectDateTime(timesheetObj, "Timesheet", "export_date");
                 timesheet.created = getJSONObjectDateTime(timesheetObj, "Timesheet", "created");
                 timesheet.modified = getJSONObjectDateTime(timesheetObj, "Timesheet", "modified");
@@ -791,6 +792,7 @@ namespace MiroVio
                     TimesheetActivity activity = new TimesheetActivity();
                     JObject activityObj = (JObject)activities[b];
 
+                    activity.id = getJSONObjectInt(activityObj, "TimesheetActivity", "id");
                     activity.timesheet_id = getJSONObjectInt(activityObj, "TimesheetActivity", "timesheet_id");
                     activity.start_datetime = getJSONObjectDateTime(activityObj, "TimesheetActivity", "start_datetime");
                     activity.end_datetime = getJSONObjectDateTime(activityObj, "TimesheetActivity", "end_datetime");
@@ -817,6 +819,7 @@ namespace MiroVio
                     TimesheetExpense expense = new TimesheetExpense();
                     JObject expenseObj = (JObject)expenses[c];
                 
+                    expense.id = getJSONObjectInt(expenseObj, "TimesheetExpense", "id");
                     expense.timesheet_id = getJSONObjectInt(expenseObj, "TimesheetExpense", "timesheet_id");
                     expense.date = getJSONObjectDateTime(expenseObj, "TimesheetExpense", "date");
                     expense.day_of_week = getJSONObjectInt(expenseObj, "TimesheetExpense", "day_of_week");

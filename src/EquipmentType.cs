@@ -335,7 +335,7 @@ namespace MiroVio
             {
                 try
                 {
-                    if ((string)values["EquipmentTypeQuestion"] == null)
+                    if (values["EquipmentTypeQuestion"] == null)
                     {
                         values = new JObject(new JProperty("EquipmentTypeQuestion", values));
                     }

@@ -764,6 +764,7 @@ namespace ServiceStandIn
         // a record as its loader reads it
         JObject Read(string type, JObject record)
         {
+            if (type.EndsWith("equipmentattributevalue")) return Value(type, record);
             if (type != "product") return record;
             // a product's own code comes back as its main code, before the others
             JObject product = (JObject)record.DeepClone();
@@ -771,6 +772,21 @@ namespace ServiceStandIn
             foreach (JToken code in record["ProductCode"] as JArray ?? new JArray()) codes.Add(code);
             product["ProductCode"] = codes;
             return product;
+        }
+
+        // an attribute value read by its id: with its attribute's reference and, for an equipment's
+        // value, the link of the equipment's type to that attribute beside it
+        JObject Value(string type, JObject record)
+        {
+            JObject value = (JObject)record.DeepClone(), fields = Fields(value);
+            int attributeId = (int?)fields["equipment_attribute_id"] ?? 0;
+            JObject attribute = Get("equipmentattribute", attributeId);
+            if (attribute != null) fields["equipment_attribute_extref"] = Fields(attribute)["external_ref"];
+            JObject equipment = type == "equipmentattributevalue" ? Get("equipment", (int?)fields["equipment_id"] ?? 0) : null;
+            JObject link = equipment == null ? null : Under("equipmenttypesequipmentattribute", "equipment_type_id", (int?)Fields(equipment)["equipment_type_id"] ?? 0)
+                .FirstOrDefault(l => (int?)Fields(l)["equipment_attribute_id"] == attributeId);
+            if (link != null) value["EquipmentTypesEquipmentAttribute"] = Fields(link).DeepClone();
+            return value;
         }
 
         static string List(IEnumerable<JObject> records)

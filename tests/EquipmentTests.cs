@@ -49,6 +49,9 @@ public class EquipmentTests
         CalneVik.Equipment loaded = new CalneVik.Equipment("EQ-1");
         Assert.Equal("Acme", loaded.getAttributeUsingExtRef("EQ-MAKE"));
         Assert.Equal(2, loaded.getAttributeValues().Count);
+        int sizeValue = loaded.getAttributeValues().Single(v => v.equipment_attribute_id == size.id).id;
+        Assert.Equal("EQ-SIZE", new CalneVik.EquipmentAttributeValue(sizeValue).equipment_attribute_extref);
+        Assert.Equal(1, new CalneVik.EquipmentTypesEquipmentAttribute(sizeValue).order);
         Assert.True(loaded.setEquipmentTypeUsingExtRef("EQ-PUMP"));
         Assert.Equal(new[] { "EQ-SIZE", "EQ-COLOUR" }, loaded.attributeValues.Select(v => v.equipment_attribute_extref));
         Assert.Equal("30kW", loaded.getAttributeUsingExtRef("EQ-SIZE"));
@@ -96,6 +99,7 @@ public class EquipmentTests
         question.Save();
         Assert.Equal(new[] { "Is it safe?" }, type.getEquipmentTypeQuestions().Select(q => q.field_name));
         Assert.Equal(new[] { "yes" }, type.getEquipmentTypeQuestions()[0].options);
+        Assert.Equal("Is it safe?", new CalneVik.EquipmentTypeQuestion(JObject.Parse(question.asJSON())).field_name);
 
         CalneVik.EquipmentType copy = new CalneVik.EquipmentType { external_ref = "ET-COPY", title = "Copy" };
         copy.Save();
@@ -127,6 +131,7 @@ public class EquipmentTests
         Assert.Equal("A+", value.value);
         CalneVik.MasterEquipmentAttributeValue byId = new CalneVik.MasterEquipmentAttributeValue(value.id);
         Assert.Equal(id, byId.master_equipment_id);
+        Assert.Equal("ME-RATING", byId.equipment_attribute_extref);
         byId.value = "B";
         byId.Save();
         Assert.Equal("B", new CalneVik.MasterEquipment(id).attributeValues.Single().value);

@@ -159,10 +159,10 @@ public class PersonnelTests
         fixture.Service.TimesheetFirstDay = 2;
         Assert.Equal(2, CalneVik.getTimesheetFirstDay());
         int id = fixture.Service.Create("timesheet", JObject.Parse(@"{""Timesheet"":{""personnel_detail_id"":3,""date"":""2026-11-30"",""complete"":1,""approved"":1,""exported"":0},
-            ""Activities"":[{""TimesheetActivity"":{""description"":""Travel"",""minutes_spent"":45,""start_datetime"":""2026-11-30 08:00:00""}}],
-            ""Expenses"":[{""TimesheetExpense"":{""description"":""Parking"",""amount"":12.50}}],
+            ""Activities"":[{""TimesheetActivity"":{""id"":7,""description"":""Travel"",""minutes_spent"":45,""start_datetime"":""2026-11-30 08:00:00""}}],
+            ""Expenses"":[{""TimesheetExpense"":{""id"":8,""description"":""Parking"",""amount"":12.50}}],
             ""Answers"":[{""TimesheetAnswer"":{""value"":""ok""},""ObjectTypeQuestion"":{""field_name"":""Van checked""}}]}"));
-        fixture.Service.Create("timesheet", JObject.Parse(@"{""Timesheet"":{""date"":""2026-12-01""},""Activities"":[],""Expenses"":[],""Answers"":[]}"));
+        int exported = fixture.Service.Create("timesheet", JObject.Parse(@"{""Timesheet"":{""date"":""2026-12-01"",""exported"":1,""export_date"":""2026-12-01 10:00:00""},""Activities"":[],""Expenses"":[],""Answers"":[]}"));
 
         CalneVik.Timesheet timesheet = CalneVik.getTimesheetList("2026-11-30").Single();
         Assert.Equal(id, timesheet.id);
@@ -170,12 +170,16 @@ public class PersonnelTests
         Assert.True(timesheet.approved);
         Assert.False(timesheet.exported);
         Assert.Equal(45, timesheet.activities.Single().minutes_spent);
+        Assert.Equal(7, timesheet.activities.Single().id);
         Assert.Equal(12.50, timesheet.expenses.Single().amount);
+        Assert.Equal(8, timesheet.expenses.Single().id);
         Assert.Equal("Van checked", timesheet.answers.Single().field_name);
         Assert.StartsWith("%PDF-", Encoding.ASCII.GetString(Convert.FromBase64String(timesheet.getPDFasBase64())));
 
         timesheet.exported = true;
         Assert.True(CalneVik.getTimesheetList("2026-11-30").Single().exported);
+        Assert.True(CalneVik.getTimesheetList("2026-12-01").Single().exported);
+        Assert.Equal("2026-12-01 10:00:00", (string)fixture.Service.Get("timesheet", exported)["Timesheet"]["export_date"]);
     }
 
     [Fact]
