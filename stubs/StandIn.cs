@@ -370,11 +370,7 @@ namespace ServiceStandIn
                 case "job/cancelvisits":
                 case "job/deletevisits":
                 case "job/redownloadvisits":
-                    foreach (JObject visit in Under("jobschedule", "job_id", id).Where(v => !Finished.Contains((int?)Fields(v)["status_id"] ?? 0)))
-                    {
-                        if (child == "deletevisits") Remove("jobschedule", Id(visit));
-                        else Fields(visit)["status_id"] = child == "cancelvisits" ? 10 : 2;
-                    }
+                    Outstanding("job_id", id, v => true, child == "deletevisits", child == "cancelvisits" ? 10 : 2);
                     return Success(id);
                 case "job/reports":
                     return List(Under("jobreport", "job_id", id));
@@ -453,12 +449,7 @@ namespace ServiceStandIn
                     return Success(id);
                 case "personneldetail/cancelvisits":
                 case "personneldetail/deletevisits":
-                    foreach (JObject visit in Under("jobschedule", "personnel_id", id).Where(v => !Finished.Contains((int?)Fields(v)["status_id"] ?? 0)
-                        && (seg.Length == 1 || (string)Fields(v)["job_type_id"] == seg[1])))
-                    {
-                        if (child == "deletevisits") Remove("jobschedule", Id(visit));
-                        else Fields(visit)["status_id"] = 10;
-                    }
+                    Outstanding("personnel_id", id, v => seg.Length == 1 || (string)v["job_type_id"] == seg[1], child == "deletevisits", 10);
                     return Success(id);
                 case "store/products":
                     if (method == "DELETE") Get(type, id).Remove("Levels");
@@ -493,6 +484,16 @@ namespace ServiceStandIn
             JObject body = (JObject)data;
             body[Wrappers[childType]][key] = parentId;
             return Write(childType, body, (int?)body[Wrappers[childType]]["id"] ?? 0);
+        }
+
+        // an owner's visits that are not finished and pass the filter: deleted, or given the status
+        void Outstanding(string key, int ownerId, Func<JObject, bool> which, bool delete, int status)
+        {
+            foreach (JObject visit in Under("jobschedule", key, ownerId).Where(v => !Finished.Contains((int?)Fields(v)["status_id"] ?? 0) && which(Fields(v))))
+            {
+                if (delete) Remove("jobschedule", Id(visit));
+                else Fields(visit)["status_id"] = status;
+            }
         }
 
         static string Now()
@@ -586,12 +587,17 @@ namespace ServiceStandIn
             })).ToString();
         }
 
+        int NextId(string kind)
+        {
+            return lastIds[kind] = (lastIds.TryGetValue(kind, out int last) ? last : 0) + 1;
+        }
+
         // items posted without an id get the next id of their kind
         void Number(JArray items, string kind)
         {
             if (items == null) return;
             foreach (JObject item in items.Children<JObject>().Where(i => ((int?)i["id"] ?? 0) == 0))
-                item["id"] = lastIds[kind] = (lastIds.TryGetValue(kind, out int last) ? last : 0) + 1;
+                item["id"] = NextId(kind);
         }
 
         // the answers posted with a job under "Question" become its job answers
@@ -725,7 +731,7 @@ namespace ServiceStandIn
             JObject record = id == 0 ? null : Get(type, id);
             if (record == null)
             {
-                if (id == 0) id = lastIds[TableOf(type)] = (lastIds.TryGetValue(TableOf(type), out int last) ? last : 0) + 1;
+                if (id == 0) id = NextId(TableOf(type));
                 record = new JObject(new JProperty(wrapper, new JObject()));
                 Table(type)[id] = record;
             }
