@@ -419,7 +419,7 @@ namespace MiroVio
             /// <summary>
             /// Looks the product up by external reference. If the lookup raises
             /// RallatiaObjectNotFoundException, the object is left mostly at its default values (id
-            /// 0) rather than failing, so a later Save creates it.
+            /// 0) with this reference rather than failing, so a later Save creates it.
             /// </summary>
             public Product(string external_ref)
             {
@@ -431,6 +431,7 @@ namespace MiroVio
                 catch (RallatiaObjectNotFoundException)
                 {
                     status = 0;
+                    this.external_ref = external_ref;
                     codes = new List<ProductCode>();
                 }
                 catch (Exception e)

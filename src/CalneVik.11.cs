@@ -257,7 +257,7 @@ namespace MiroVio
 							new JProperty("product_id", this.product_id),
 							new JProperty("store_id", this.store_id),
 							new JProperty("personnel_detail_id", this.personnel_detail_id),
-							new JProperty("qty", this.type == MovementTypes.ABSOLUTE ? (0 - this.qty) : this.qty),
+							new JProperty("qty", this.qty),
 							new JProperty("type", this.type == MovementTypes.ABSOLUTE ? "absolute" : "relative"),
 							new JProperty("return", this.returnVal),
 							new JProperty("notes",this.notes),
@@ -1341,11 +1341,11 @@ namespace MiroVio
 				try
 				{
 					JObject r = JObject.Parse(results);
+					// An "Error" reply or a parse failure makes this method return false; any
+					// other reply, even one without a "Success" key, counts as success.
+					if (r["Error"] != null) return false;
 					if (r["Success"] != null)
 					{
-						// Any response that parses as JSON counts as success, even one that has an
-						// "Error" key or no "Success" key. Only a parse failure makes this method
-						// return false.
 						if (id == 0) id = Convert.ToInt32((string)r["id"]);
 					}
 				}

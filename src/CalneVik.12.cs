@@ -343,11 +343,12 @@ namespace MiroVio
                 // Exceptions from the request itself are raised before the try, so they reach the
                 // caller instead of turning into false.
                 string response = CalneVik.DeleteRequest(_url, "");
-                // Only a reply that cannot be parsed as JSON gives false. Any parsable reply gives
-                // true, whether or not it carries "Success".
+                // A reply that cannot be parsed as JSON, or one that carries "Error", gives false.
+                // Any other parsable reply gives true, whether or not it carries "Success".
                 try
                 {
                     JObject responseValues = JObject.Parse(response);
+                    if (responseValues["Error"] != null) return false;
                     if (responseValues["Success"] != null){
                         // This takes effect only when the object was never saved (id 0). A reply
                         // without "id" converts null to 0.
@@ -760,12 +761,13 @@ namespace MiroVio
             {
                 //return true if entity question is deleted
                 string _url = CalneVik.getAPIPath() + "/entityquestion/" + this.id.ToString();
-                // Request failures propagate. Only an unparsable reply turns into false, and any
-                // parsable reply gives true.
+                // Request failures propagate. An unparsable reply or an "Error" reply turns into
+                // false, and any other parsable reply gives true.
                 string response = CalneVik.DeleteRequest(_url, "");
                 try
                 {
                     JObject responseValues = JObject.Parse(response);
+                    if (responseValues["Error"] != null) return false;
                     if (responseValues["Success"] != null)
                     {
                         if (this.id == 0) this.id = Convert.ToInt32((string)responseValues["id"]);
@@ -1153,11 +1155,13 @@ namespace MiroVio
             {
                 //return true if workbook is deleted
                 string _url = CalneVik.getAPIPath() + "/Workbook/" + this.id.ToString();
-                // Request failures propagate to the caller. Only an unparsable reply gives false.
+                // Request failures propagate to the caller. An unparsable or "Error" reply gives
+                // false.
                 string response = CalneVik.DeleteRequest(_url, "");
                 try
                 {
                     JObject responseValues = JObject.Parse(response);
+                    if (responseValues["Error"] != null) return false;
                     if (responseValues["Success"] != null)
                     {
                         // The id is adopted only when the object was never saved.

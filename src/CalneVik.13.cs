@@ -133,16 +133,17 @@ namespace MiroVio
             {
                 String apiPath = CalneVik.getAPIPath() + @"/WorkbookCode/" + id.ToString();
 
-                // The request itself sits outside the try, so transport failures propagate. Only
-                // an unparsable reply gives false.
+                // The request itself sits outside the try, so transport failures propagate. An
+                // unparsable reply or an Error reply gives false.
                 string json = DeleteRequest(apiPath, "");
 
                 try
                 {
                     JObject values = JObject.Parse(json);
 
-                    // A parsed reply with neither Success nor Error still returns true. Only a
-                    // parse or conversion failure yields false.
+                    // A parsed reply with neither Success nor Error still returns true. An Error,
+                    // or a parse or conversion failure, yields false.
+                    if (values["Error"] != null) return false;
                     if (values["Success"] != null)
                     {
                         if (id == 0)
@@ -305,6 +306,7 @@ namespace MiroVio
                 {
                     JObject values = JObject.Parse(json);
 
+                    if (values["Error"] != null) return false;
                     if (values["Success"] != null)
                     {
                         if (id == 0)
@@ -465,6 +467,9 @@ namespace MiroVio
                 // handle created here.
                 LoadBackgroundImage();
                 DrawSignature();
+                // Only the bitmap is used after drawing, so the graphics handle and pen go now.
+                GraphicsHandle.Dispose();
+                SignaturePen.Dispose();
             }
 
             private void DrawSignature()

@@ -10,7 +10,7 @@ namespace MiroVio
     {
         /// <summary>
         /// Builds one JobChange per audit-log entry newer than the given ID. The result keeps the
-        /// service's order, and it is empty when the array is empty.
+        /// service's order, and it is empty when the array is empty or no entry is newer.
         /// </summary>
         public static List<JobChange> getJobChanges(int lastNewReportAuditLogID)
         {
@@ -18,6 +18,7 @@ namespace MiroVio
             // Pass the highest audit-log ID already handled so that only later entries come back.
             // Passing 0 asks for every entry with an ID above 0.
             string json = listnewJobReportsAuditLogID(lastNewReportAuditLogID);
+            if (json == null) return jcL;
             JArray jarray = JArray.Parse(json);
             int capacity = jarray.Count;
             for (int i = 0; i < capacity; i++)
@@ -207,7 +208,7 @@ namespace MiroVio
         /// </summary>
         private static string getJobType(string external_ref)
         {
-            string url = getAPIPath() + "/jobtype/extref/" + external_ref;
+            string url = getAPIPath() + "/jobtype/extref/" + Uri.EscapeDataString(external_ref);
             string result = GetRequest(url, external_ref);
             if (result == errorRecordNotFound) throw new RallatiaObjectNotFoundException("Job Type Ext Ref:" + external_ref + " Not Found");
             return result;
@@ -301,7 +302,7 @@ namespace MiroVio
         /// </summary>
         private static string getWorkflow(string external_ref)
         {
-            string url = getAPIPath() + "/workflow/extref/" + external_ref;
+            string url = getAPIPath() + "/workflow/extref/" + Uri.EscapeDataString(external_ref);
             string result = GetRequest(url, external_ref);
             if (result == errorRecordNotFound) throw new RallatiaObjectNotFoundException("Workflow Ext Ref:" + external_ref + " Not Found");
             return result;
@@ -320,7 +321,7 @@ namespace MiroVio
         /// </summary>
         private static string getWorkSection(string external_ref)
         {
-            string url = getAPIPath() + "/worksection/extref/" + external_ref;
+            string url = getAPIPath() + "/worksection/extref/" + Uri.EscapeDataString(external_ref);
             string result = GetRequest(url, external_ref);
             if (result == errorRecordNotFound) throw new RallatiaObjectNotFoundException("WorkSection Ext Ref:" + external_ref + " Not Found");
             return result;
@@ -340,7 +341,7 @@ namespace MiroVio
         /// </summary>
         private static string getReportQuestion(string external_ref)
         {
-            string url = getAPIPath() + "/reportquestion/extref/" + external_ref;
+            string url = getAPIPath() + "/reportquestion/extref/" + Uri.EscapeDataString(external_ref);
             string result = GetRequest(url, external_ref);
             if (result == errorRecordNotFound) throw new RallatiaObjectNotFoundException("ReportQuestion Ext Ref:" + external_ref + " Not Found");
             return result;
@@ -359,7 +360,7 @@ namespace MiroVio
         /// </summary>
         private static string getEntityQuestion(string external_ref)
         {
-            string url = getAPIPath() + "/entityquestion/extref/" + external_ref;
+            string url = getAPIPath() + "/entityquestion/extref/" + Uri.EscapeDataString(external_ref);
             string result = GetRequest(url, external_ref);
             if (result == errorRecordNotFound) throw new RallatiaObjectNotFoundException("EntityQuestion Ext Ref:" + external_ref + " Not Found");
             return result;
@@ -750,7 +751,7 @@ namespace MiroVio
         /// </summary>
         private static string getExtraJobReportPDF(int jobreportID, string pdfGroupExternalRef)
         {
-            string url = getAPIPath() + "/jobreport/" + jobreportID.ToString() + "/pdfs/extref/" + pdfGroupExternalRef;
+            string url = getAPIPath() + "/jobreport/" + jobreportID.ToString() + "/pdfs/extref/" + Uri.EscapeDataString(pdfGroupExternalRef);
             string result = GetRequest(url);
             if (result == string.Empty)
             {
@@ -795,7 +796,7 @@ namespace MiroVio
         /// </summary>
         private static string getExtraJobPDF(int jobID, string pdfGroupExternalRef)
         {
-            string url = getAPIPath() + "/job/" + jobID.ToString() + "/pdfs/extref/" + pdfGroupExternalRef;
+            string url = getAPIPath() + "/job/" + jobID.ToString() + "/pdfs/extref/" + Uri.EscapeDataString(pdfGroupExternalRef);
             string result = GetRequest(url);
             if (result == errorRecordNotFound) throw new RallatiaObjectNotFoundException("Job Report ID:" + jobID.ToString() + " PDF Group: " + pdfGroupExternalRef + " Not Found");
             return result;

@@ -162,10 +162,10 @@ namespace MiroVio
                 try
                 {
                     JObject result = JObject.Parse(response);
+                    // An "Error" reply, such as a customer that does not exist, is "not deleted".
+                    if (result["Error"] != null) return false;
                     if (result["Success"] != null)
                     {
-                        // Delete() reports only whether the response parsed as JSON. An "Error"
-                        // response still returns true.
                         if (this.id == 0) this.id = Convert.ToInt32((string)result["id"]);
                     }
                 }
@@ -527,10 +527,11 @@ namespace MiroVio
                 try
                 {
                     JObject result = JObject.Parse(response);
+                    // As with Customer.Delete(), an "Error" response or unparseable JSON returns
+                    // false.
+                    if (result["Error"] != null) return false;
                     if (result["Success"] != null)
                     {
-                        // As with Customer.Delete(), an "Error" response still returns true, and
-                        // only unparseable JSON returns false.
                         if (this.id == 0) this.id = Convert.ToInt32((string)result["id"]);
                     }
                 }

@@ -616,8 +616,9 @@ namespace MiroVio
                 try
                 {
                     JObject o = JObject.Parse(result);
-                    // Success with id 0 only copies back an id. A parseable response without
-                    // Success still returns true.
+                    // An Error response yields false. Success with id 0 only copies back an id. A
+                    // parseable response with neither still returns true.
+                    if (o["Error"] != null) return false;
                     if (o["Success"] != null)
                     {
                         if (id == 0) id = Convert.ToInt32((string)o["id"]);
@@ -626,7 +627,7 @@ namespace MiroVio
                 }
                 catch (Exception)
                 {
-                    // Only a response that cannot be parsed yields false.
+                    // A response that cannot be parsed yields false too.
                     return false;
                 }
                 return true;

@@ -270,9 +270,8 @@ namespace MiroVio
         }
         catch (Exception)
         {
-          // A response that cannot be parsed sets this job's id to -1 and returns it. Later calls
-          // on this object then use -1 in their paths.
-          id = -1;
+          // A response that cannot be parsed returns -1 and leaves this job's id as it was.
+          return -1;
         }
         return id;
       }

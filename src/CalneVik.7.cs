@@ -45,8 +45,8 @@ namespace MiroVio
 
             /// <summary>
             /// The id always goes into the URL, so a new question posts to ".../jobquestion/0". A
-            /// reply that does not parse sets id to -1 and returns it, so a caller has to check for
-            /// -1 as well as 0.
+            /// reply that does not parse returns -1 and leaves the id as it was, so a caller has to
+            /// check for -1 as well as 0.
             /// </summary>
             public Int32 Save()
             {
@@ -65,7 +65,7 @@ namespace MiroVio
                 }
                 catch (Exception)
                 {
-                    id = -1;
+                    return -1;
                 }
 
                 return id;
@@ -193,7 +193,7 @@ namespace MiroVio
                 }
                 catch (Exception)
                 {
-                    id = -1;
+                    return -1;
                 }
 
                 return id;
@@ -410,8 +410,8 @@ namespace MiroVio
             }
 
             /// <summary>
-            /// Any reply that parses as JSON counts as success, even one without "Success". Only a
-            /// reply that does not parse gives false.
+            /// Any reply that parses as JSON and has no "Error" counts as success, even one without
+            /// "Success". An "Error" reply, or one that does not parse, gives false.
             /// </summary>
             public Boolean Delete()
             {
@@ -422,6 +422,7 @@ namespace MiroVio
                 try
                 {
                     JObject o = JObject.Parse(response);
+                    if (o["Error"] != null) return false;
                     if (o["Success"] != null)
                     {
                         if (id == 0) id = Convert.ToInt32((String)o["id"]);
@@ -452,7 +453,7 @@ namespace MiroVio
                 }
                 catch (Exception)
                 {
-                    id = -1;
+                    return -1;
                 }
 
                 return id;
@@ -479,7 +480,7 @@ namespace MiroVio
                 }
                 catch (Exception)
                 {
-                    id = -1;
+                    return -1;
                 }
 
                 return id;
@@ -564,7 +565,7 @@ namespace MiroVio
             }
 
             /// <summary>
-            /// Only status_id and created are sent. The reason, personnel_id and id set on the log
+            /// Only status_id, reason and created are sent. The personnel_id and id set on the log
             /// are never posted.
             /// </summary>
             public String asJSON()
@@ -572,6 +573,7 @@ namespace MiroVio
                 JObject o = new JObject(new JProperty("JobScheduleLog",
                     new JObject(
                         new JProperty("status_id", status_id),
+                        new JProperty("reason", reason),
                         new JProperty("created", created.Equals(DateTime.MinValue) ? null : created.ToString("yyyy-MM-dd HH:mm:ss"))
                     )));
                 return o.ToString();

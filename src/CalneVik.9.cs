@@ -617,8 +617,8 @@ namespace MiroVio
                 string[] options = option.Split('_');
                 try
                 {
-                    id = Convert.ToInt16(answer);
-                    return options[id];
+                    int optionIndex = Convert.ToInt16(answer);
+                    return options[optionIndex];
                 }
                 catch (Exception ex)
                 {

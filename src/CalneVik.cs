@@ -99,7 +99,7 @@ namespace MiroVio
         private static string getAuth()
         {
             //set the Timestamp unix format
-            string timestamp = Convert.ToInt32((DateTime.Now - new DateTime(1970, 1, 1).ToLocalTime()).TotalSeconds).ToString();
+            string timestamp = Convert.ToInt32((DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds).ToString();
             string client_id = getClientID().ToString();
             string APIKey = getAPIKey();
             // The key hash is MD5 of the API key followed by the timestamp string, e.g. key "k"

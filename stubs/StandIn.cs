@@ -135,6 +135,9 @@ namespace ServiceStandIn
             if (auth == null) return false;
             JObject a;
             try { a = JObject.Parse(auth); } catch (JsonReaderException) { return false; }
+            // a timestamp more than ten minutes from the service's own clock is stale
+            long timestamp;
+            if (!long.TryParse((string)a["timestamp"], out timestamp) || Math.Abs(DateTimeOffset.UtcNow.ToUnixTimeSeconds() - timestamp) > 600) return false;
             return (string)a["client_id"] == clientId.ToString() && (string)a["auth"] == Md5(key + (string)a["timestamp"]);
         }
 
@@ -221,7 +224,8 @@ namespace ServiceStandIn
                     JObject withItem = All("jobreport").FirstOrDefault(r => r["Answers"] is JObject items && items.Properties().Any(i => (string)i.Value["id"] == seg[1]));
                     return withItem == null ? NotFound : new JObject(new JProperty("JobReport", new JObject(new JProperty("id", Id(withItem))))).ToString();
                 case "listnewjobreportsauditlogid":
-                    return Bare("auditlog", All("auditlog").Where(r => Id(r) > int.Parse(seg[1])));
+                    List<JObject> newer = All("auditlog").Where(r => Id(r) > int.Parse(seg[1])).ToList();
+                    return newer.Count == 0 ? NotFound : Bare("auditlog", newer);
                 case "prompttype":
                     JObject promptType = PromptType(seg[1], seg[2]);
                     if (method == "GET") return promptType == null ? NotFound : promptType.ToString();
@@ -300,7 +304,7 @@ namespace ServiceStandIn
                 JObject m = (JObject)movement["StockMovement"];
                 string product = (string)m["product_id"];
                 int qty = (int)m["qty"];
-                levels[product] = (string)m["type"] == "absolute" ? Math.Abs(qty) : ((int?)levels[product] ?? 0) + qty;
+                levels[product] = (string)m["type"] == "absolute" ? qty : ((int?)levels[product] ?? 0) + qty;
                 m["store_id"] = storeId;
                 Store("stockmovement", movement, 0);
             }

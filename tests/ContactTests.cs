@@ -27,6 +27,7 @@ public class ContactTests
         Assert.Contains(CalneVik.getContactList(), c => c.id == id && c.last_name == "Ray");
 
         Assert.True(contact.Delete());
+        Assert.False(contact.Delete());
         Assert.Throws<CalneVik.RallatiaObjectNotFoundException>(() => new CalneVik.Contact(id));
     }
 }

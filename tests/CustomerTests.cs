@@ -40,6 +40,7 @@ public class CustomerTests
         Assert.Equal("Retail", (string)fixture.Service.Get("customer", id)["EntityAnswer"][question.id.ToString()]);
 
         Assert.True(customer.Delete());
+        Assert.False(customer.Delete());
         Assert.Throws<CalneVik.RallatiaObjectNotFoundException>(() => new CalneVik.Customer(id));
         Assert.Throws<CalneVik.ValidationFailureException>(() => customer.updateExtraAnswer(question.id, "x"));
     }
@@ -65,6 +66,24 @@ public class CustomerTests
         finally
         {
             CalneVik.APIKey = ServiceFixture.Key;
+        }
+    }
+
+    [Fact]
+    public void TheAuthTimestampDoesNotDependOnTheHostsTimeZone()
+    {
+        // Singapore's offset was 7:30 on 1 January 1970 and is 8:00 now.
+        string zone = Environment.GetEnvironmentVariable("TZ");
+        Environment.SetEnvironmentVariable("TZ", "Asia/Singapore");
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            Assert.True(new CalneVik.Customer { name = "Far away" }.Save() > 0);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
         }
     }
 

@@ -51,8 +51,10 @@ public class FormTests
         loaded.Save();
         Assert.Equal(new[] { "Flue safe?" }, section.GetReportQuestions().Select(q => q.field_name));
         Assert.True(new CalneVik.ReportQuestion(question.id).Delete());
+        Assert.False(question.Delete());
         Assert.Empty(section.GetReportQuestions());
         Assert.True(section.Delete());
+        Assert.False(section.Delete());
         Assert.Empty(workflow.GetSections());
 
         int formID = fixture.Service.Create("formbuilder", JObject.Parse("{\"FormBuilder\":{\"name\":\"Risk form\",\"external_ref\":\"FB-1\",\"modified\":\"2026-12-02 11:30:00\"}}"));
@@ -76,6 +78,7 @@ public class FormTests
         Assert.Equal(new[] { id }, CalneVik.getEntityQuestionList("contact-test").Select(q => q.id));
         Assert.Empty(CalneVik.getEntityQuestionList("site-test"));
         Assert.True(question.Delete());
+        Assert.False(question.Delete());
         Assert.Throws<CalneVik.RallatiaObjectNotFoundException>(() => new CalneVik.EntityQuestion(id));
     }
 
@@ -106,9 +109,11 @@ public class FormTests
         loose.Save();
         Assert.Equal(4, workbook.GetWorkbookCodes().Count);
         Assert.True(loose.Delete());
+        Assert.False(loose.Delete());
         Assert.Throws<CalneVik.RallatiaObjectNotFoundException>(() => workbook.GetWorkbookCodeUsingCode("X1"));
 
         Assert.True(workbook.Delete());
+        Assert.False(workbook.Delete());
         Assert.Throws<CalneVik.RallatiaObjectNotFoundException>(() => new CalneVik.Workbook(id));
     }
 
@@ -124,6 +129,7 @@ public class FormTests
         Assert.Equal("Loading bay one", new CalneVik.Worklocation(id).description);
         Assert.Contains(CalneVik.getWorklocationList(), l => l.id == id && l.code == "BAY1");
         Assert.True(location.Delete());
+        Assert.False(location.Delete());
         Assert.DoesNotContain(CalneVik.getWorklocationList(), l => l.id == id);
     }
 }

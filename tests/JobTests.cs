@@ -92,12 +92,14 @@ public class JobTests
         Assert.Equal(CalneVik.JobScheduleStatus.Sending, new CalneVik.JobSchedule(id).status_id);
         Assert.Equal(id, visit.Cancel("customer away"));
         Assert.Equal("customer away", new CalneVik.JobSchedule(id).reason);
-        visit.addLog(new CalneVik.JobScheduleLog { status_id = CalneVik.JobScheduleStatus.Arrived, created = new DateTime(2026, 12, 1, 9, 5, 0) });
+        visit.addLog(new CalneVik.JobScheduleLog { status_id = CalneVik.JobScheduleStatus.Arrived, created = new DateTime(2026, 12, 1, 9, 5, 0), reason = "Gate locked" });
         CalneVik.JobScheduleLog log = visit.getLogs().Single();
         Assert.Equal(CalneVik.JobScheduleStatus.Arrived, log.status_id);
+        Assert.Equal("Gate locked", log.reason);
         Assert.Equal(new[] { id }, job.getJobSchedules().Select(s => s.id));
 
         Assert.True(visit.Delete());
+        Assert.False(visit.Delete());
         Assert.Throws<CalneVik.RallatiaObjectNotFoundException>(() => new CalneVik.JobSchedule(id));
     }
 
@@ -154,6 +156,7 @@ public class JobTests
         job.setStatus(CalneVik.JobStatus.Completed);
         CalneVik.JobChange change = CalneVik.getJobChanges(lastChange).Last();
         Assert.Equal(new object[] { "JobStatus", job.id, "4" }, new object[] { change.type, change.record_id, change.value });
+        Assert.Empty(CalneVik.getJobChanges(change.id));
     }
 
     [Fact]

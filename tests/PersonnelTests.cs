@@ -99,7 +99,7 @@ public class PersonnelTests
     {
         CalneVik.Product product = new CalneVik.Product("PROD-1");
         Assert.Equal(0, product.id);
-        product.external_ref = "PROD-1";
+        Assert.Equal("PROD-1", product.external_ref);
         product.product_name = "Valve";
         product.product_code = "";
         Assert.Throws<CalneVik.ValidationFailureException>(() => product.Validate());

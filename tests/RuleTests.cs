@@ -38,6 +38,14 @@ public class RuleTests
         Assert.Equal(DateTime.MinValue, CalneVik.getJSONObjectDate(values, "", "missing"));
     }
 
+    [Fact]
+    public void ARadiosetAnswerReadsItsOptionLabelAndKeepsItsId()
+    {
+        CalneVik.Answer answer = new CalneVik.Answer(JObject.Parse("{\"question\":\"Colour?|Red_Green_Blue\",\"type\":\"radioset\",\"answer\":\"1\"}")) { id = 5 };
+        Assert.Equal("Green", answer.result);
+        Assert.Equal(5, answer.id);
+    }
+
     [Theory]
     [InlineData("Mr Fred Smith", "Mr", "Fred", "Smith")]
     [InlineData("Fred  Smith", "", "Fred", "Smith")]

@@ -48,6 +48,7 @@ public class SiteTests
         Assert.Equal("Key safe", (string)fixture.Service.Get("site", id)["EntityAnswer"][question.id.ToString()]);
 
         Assert.True(site.Delete());
+        Assert.False(site.Delete());
         Assert.Throws<CalneVik.RallatiaObjectNotFoundException>(() => new CalneVik.Site(id));
         Assert.Equal(-1, CalneVik.getSiteID("SITE-1"));
     }
