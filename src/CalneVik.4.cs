@@ -229,8 +229,8 @@ namespace MiroVio
             }
 
             /// <summary>
-            /// Returns false only when the reply cannot be parsed or read; a parsed reply without
-            /// "Success" still returns true.
+            /// Returns false when the reply cannot be parsed or read, or carries "Error"; any other
+            /// parsed reply, even one without "Success", returns true.
             /// </summary>
             public bool Delete()
             {
@@ -239,6 +239,7 @@ namespace MiroVio
                 try
                 {
                     JObject data = JObject.Parse(result);
+                    if (data["Error"] != null) return false;
                     if (data["Success"] != null)
                     {
                         if (this.id == 0)
@@ -259,7 +260,7 @@ namespace MiroVio
             /// </summary>
             public bool Validate()
             {
-                if (id <= 0)
+                if (id < 0)
                     throw new ValidationFailureException("{\r\n  \"id\": [\r\n    \"ID must be set\"\r\n  ]\r\n}");
                 if (equipment_id <= 0)
                     throw new ValidationFailureException("{\r\n  \"equipment_id\": [\r\n    \"ID must be set\"\r\n  ]\r\n}");
@@ -442,8 +443,8 @@ namespace MiroVio
             }
 
             /// <summary>
-            /// Returns false only when the reply cannot be parsed; the reply's content is not
-            /// otherwise checked.
+            /// Returns false when the reply cannot be parsed or carries "Error"; the reply's content
+            /// is not otherwise checked.
             /// </summary>
             public bool Delete()
             {
@@ -452,6 +453,7 @@ namespace MiroVio
                 try
                 {
                     JObject data = JObject.Parse(result);
+                    if (data["Error"] != null) return false;
                     if (data["Success"] != null)
                     {
                         if (this.id == 0)
@@ -471,7 +473,7 @@ namespace MiroVio
             /// </summary>
             public bool Validate()
             {
-                if (id <= 0)
+                if (id < 0)
                     throw new ValidationFailureException("{\r\n  \"id\": [\r\n    \"ID must be set\"\r\n  ]\r\n}");
                 if (job_id <= 0)
                     throw new ValidationFailureException("{\r\n  \"job_id\": [\r\n    \"ID must be set\"\r\n  ]\r\n}");
@@ -636,7 +638,7 @@ namespace MiroVio
             }
 
             /// <summary>
-            /// Returns false only on an unparseable reply.
+            /// Returns false on an unparseable or "Error" reply.
             /// </summary>
             public bool Delete()
             {
@@ -645,6 +647,7 @@ namespace MiroVio
                 try
                 {
                     JObject data = JObject.Parse(result);
+                    if (data["Error"] != null) return false;
                     if (data["Success"] != null)
                     {
                         if (this.id == 0)
@@ -659,12 +662,12 @@ namespace MiroVio
             }
 
             /// <summary>
-            /// Requires both id and site_id to be positive; the first failure is thrown as a JSON
-            /// error map.
+            /// Requires site_id to be positive and id not negative (0 is a new task); the first
+            /// failure is thrown as a JSON error map.
             /// </summary>
             public bool Validate()
             {
-                if (id <= 0)
+                if (id < 0)
                     throw new ValidationFailureException("{\r\n  \"id\": [\r\n    \"ID must be set\"\r\n  ]\r\n}");
                 if (site_id <= 0)
                     throw new ValidationFailureException("{\r\n  \"site_id\": [\r\n    \"ID must be set\"\r\n  ]\r\n}");
@@ -780,7 +783,7 @@ namespace MiroVio
                             newAttr.field_type = getJSONObjectString(item, "", "field_type");
                             newAttr.cake_params = getJSONObjectString(item, "", "cake_params");
                             newAttr.created = getJSONObjectDateTime(item, "", "created");
-                            newAttr.modified = getJSONObjectDateTime(item, "", "created");
+                            newAttr.modified = getJSONObjectDateTime(item, "", "modified");
 
                             possibleAttributes.Add(newAttr);
                         }

@@ -77,8 +77,8 @@ namespace MiroVio
                 catch (Exception)
                 {
                     // A response that cannot be parsed, or a Success response with a missing or
-                    // non-numeric id, is reported to the caller as -1.
-                    id = -1;
+                    // non-numeric id, is reported to the caller as -1; the id stays as it was.
+                    return -1;
                 }
                 return id;
             }
@@ -231,7 +231,7 @@ namespace MiroVio
                 }
                 catch (Exception)
                 {
-                    id = -1;
+                    return -1;
                 }
                 return id;
             }
@@ -393,7 +393,7 @@ namespace MiroVio
                 }
                 catch (Exception)
                 {
-                    id = -1;
+                    return -1;
                 }
                 return id;
             }

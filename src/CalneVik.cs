@@ -1032,7 +1032,7 @@ namespace MiroVio
         {
             //Request for API
 
-            string getrequrl = getAPIPath() + "/equipmenttype/extref/" + extref.ToString();
+            string getrequrl = getAPIPath() + "/equipmenttype/extref/" + Uri.EscapeDataString(extref);
 
             string strResponseValue = GetRequest(getrequrl);
 
@@ -1137,7 +1137,7 @@ namespace MiroVio
         {
             //Request for API
 
-            string getrequrl = getAPIPath() + "/equipmentattribute/extref/" + equipmentattributeExtRef.ToString();
+            string getrequrl = getAPIPath() + "/equipmentattribute/extref/" + Uri.EscapeDataString(equipmentattributeExtRef);
 
             string strResponseValue = GetRequest(getrequrl);
 
@@ -1193,7 +1193,7 @@ namespace MiroVio
         {
             //Request for API
 
-            string getrequrl = getAPIPath() + "/job/" + jobID.ToString() + "/tasksByExtRef/" + extref;
+            string getrequrl = getAPIPath() + "/job/" + jobID.ToString() + "/tasksByExtRef/" + Uri.EscapeDataString(extref);
 
             string strResponseValue = GetRequest(getrequrl);
 
@@ -1221,7 +1221,7 @@ namespace MiroVio
         {
             //Request for API
 
-            string getrequrl = getAPIPath() + "/equipment/" + equipmentID.ToString() + "/tasksByExtRef/" + extref;
+            string getrequrl = getAPIPath() + "/equipment/" + equipmentID.ToString() + "/tasksByExtRef/" + Uri.EscapeDataString(extref);
 
             string strResponseValue = GetRequest(getrequrl);
 
@@ -1249,7 +1249,7 @@ namespace MiroVio
         {
             //Request for API
 
-            string getrequrl = getAPIPath() + "/site/" + siteID.ToString() + "/tasksByExtRef/" + extref;
+            string getrequrl = getAPIPath() + "/site/" + siteID.ToString() + "/tasksByExtRef/" + Uri.EscapeDataString(extref);
 
             string strResponseValue = GetRequest(getrequrl);
 
@@ -1263,7 +1263,7 @@ namespace MiroVio
         {
             //Request for API
 
-            string getrequrl = getAPIPath() + "/equipment/extref/" + equipmentExtRef.ToString() + "/activetasks";
+            string getrequrl = getAPIPath() + "/equipment/extref/" + Uri.EscapeDataString(equipmentExtRef) + "/activetasks";
 
             string strResponseValue = GetRequest(getrequrl);
 
@@ -1279,7 +1279,7 @@ namespace MiroVio
         {
             //Request for API
 
-            string getrequrl = getAPIPath() + "/equipment/extref/" + equipmentExtRef.ToString() + "/tasksByExtRef/" + extref;
+            string getrequrl = getAPIPath() + "/equipment/extref/" + Uri.EscapeDataString(equipmentExtRef) + "/tasksByExtRef/" + Uri.EscapeDataString(extref);
 
             string strResponseValue = GetRequest(getrequrl);
 

@@ -47,8 +47,7 @@ namespace MiroVio
                             anEQAttribute.field_type = getJSONObjectString(arrayRow, "", "field_type");
                             anEQAttribute.cake_params = getJSONObjectString(arrayRow, "", "cake_params");
                             anEQAttribute.created = getJSONObjectDateTime(arrayRow, "", "created");
-                            // modified is filled from "created", not from a "modified" key.
-                            anEQAttribute.modified = getJSONObjectDateTime(arrayRow, "", "created");
+                            anEQAttribute.modified = getJSONObjectDateTime(arrayRow, "", "modified");
                             attributesFromNewType.Add(anEQAttribute);
                         }
                     }
@@ -346,7 +345,7 @@ namespace MiroVio
                         anEQAttribute.field_type = getJSONObjectString(arrayRow, "", "field_type");
                         anEQAttribute.cake_params = getJSONObjectString(arrayRow, "", "cake_params");
                         anEQAttribute.created = getJSONObjectDateTime(arrayRow, "", "created");
-                        anEQAttribute.modified = getJSONObjectDateTime(arrayRow, "", "created");
+                        anEQAttribute.modified = getJSONObjectDateTime(arrayRow, "", "modified");
                         attributesFromNewType.Add(anEQAttribute);
                     }
                 }
@@ -454,8 +453,8 @@ namespace MiroVio
 
 
             /// <summary>
-            /// Any parse failure, including a null or non-JSON body, returns false. An "Error" body
-            /// is not checked and still returns true.
+            /// Any parse failure, including a null or non-JSON body, returns false, and so does an
+            /// "Error" body.
             /// </summary>
             public bool Delete()
             {
@@ -466,6 +465,7 @@ namespace MiroVio
                 {
                     JObject responseJSON = JObject.Parse(responseBody);
 
+                    if (responseJSON["Error"] != null) return false;
                     if (responseJSON["Success"] != null)
                     {
                         if (id == 0) id = Convert.ToInt32((string)responseJSON["id"]);

@@ -327,9 +327,9 @@ namespace MiroVio
 
             /// <summary>
             /// Accepts both a wrapped {"EquipmentTypeQuestion": {...}} object and the bare inner
-            /// object. Bare input is wrapped so that assignJSON can always read under that key. The
-            /// arrays, such as options, are read from the outer level, so for bare input they sit
-            /// one level deeper and aren't found.
+            /// object. Bare input is wrapped so that assignJSON can always read under that key, and
+            /// its fields are kept at the outer level too, where the arrays, such as options, are
+            /// read.
             /// </summary>
             public EquipmentTypeQuestion(JObject values)
             {
@@ -337,7 +337,7 @@ namespace MiroVio
                 {
                     if (values["EquipmentTypeQuestion"] == null)
                     {
-                        values = new JObject(new JProperty("EquipmentTypeQuestion", values));
+                        values = new JObject(new JProperty("EquipmentTypeQuestion", values), values.Properties());
                     }
                     this.assignJSON(values);
                 }
@@ -465,8 +465,9 @@ namespace MiroVio
             }
 
             /// <summary>
-            /// Always posts to the single-item path, including id 0. A failed parse sets the id to
-            /// -1 instead of throwing, and callers have to check for that.
+            /// Always posts to the single-item path, including id 0. An Error reply throws a
+            /// ValidationFailureException; a failed parse returns -1 instead of throwing and leaves
+            /// the id as it was, and callers have to check for that.
             /// </summary>
             public int Save()
             {
@@ -479,10 +480,16 @@ namespace MiroVio
                     {
                         if (id == 0) id = Convert.ToInt32((string)json["id"]);
                     }
+
+                    if (json["Error"] != null)
+                    {
+                        throw new CalneVik.ValidationFailureException(validationMessage(json));
+                    }
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
-                    id = -1;
+                    if (e is CalneVik.ValidationFailureException) throw;
+                    return -1;
                 }
                 return id;
             }

@@ -44,9 +44,8 @@ namespace MiroVio
                 if (cachedEquipmentTypeData != null)
                 {
                     JObject cachedEquipmentTypeJSON = JObject.Parse(cachedEquipmentTypeData);
-                    // Sets equipment_type_ID, while Validate and asJSON read equipment_type_id.
-                    // These are different members, so this assignment on its own doesn't satisfy
-                    // Validate.
+                    // Sets the field behind equipment_type_id, which Validate and asJSON read,
+                    // without the property's setter and its second fetch of the attribute list.
                     equipment_type_ID = getJSONObjectInt(cachedEquipmentTypeJSON, "EquipmentType", "id");
                     // The cast assumes "EquipmentAttribute" is present and is an array. A missing
                     // key gives a null array, and Count then throws.
@@ -59,10 +58,10 @@ namespace MiroVio
                         equipmentAttribute.id = getJSONObjectInt(equipmentAttributeJSON, "", "id");
                         equipmentAttribute.external_ref = getJSONObjectString(equipmentAttributeJSON, "", "external_ref");
                         equipmentAttribute.field_name = getJSONObjectString(equipmentAttributeJSON, "", "field_name");
-                        equipmentAttribute.field_type = getJSONObjectString(equipmentAttributeJSON, "", "field_name");
-                        equipmentAttribute.cake_params = getJSONObjectString(equipmentAttributeJSON, "", "field_name");
+                        equipmentAttribute.field_type = getJSONObjectString(equipmentAttributeJSON, "", "field_type");
+                        equipmentAttribute.cake_params = getJSONObjectString(equipmentAttributeJSON, "", "cake_params");
                         equipmentAttribute.created = getJSONObjectDateTime(equipmentAttributeJSON, "", "created");
-                        equipmentAttribute.modified = getJSONObjectDateTime(equipmentAttributeJSON, "", "created");
+                        equipmentAttribute.modified = getJSONObjectDateTime(equipmentAttributeJSON, "", "modified");
                         attributesForEquipmentType.Add(equipmentAttribute);
                     }
                 }
@@ -146,8 +145,8 @@ namespace MiroVio
             }
 
             /// <summary>
-            /// Any response that isn't parseable JSON returns false. Parseable JSON returns true
-            /// even when it carries an Error, because only the parse is checked.
+            /// Any response that isn't parseable JSON returns false, and so does one that carries
+            /// an Error. Other parseable JSON returns true.
             /// </summary>
             public bool Delete()
             {
@@ -156,6 +155,7 @@ namespace MiroVio
                 try
                 {
                     JObject json = JObject.Parse(result);
+                    if (json["Error"] != null) return false;
                     if (json["Success"] != null)
                     {
                         if (id == 0) id = Convert.ToInt32((string)json["id"]);

@@ -99,8 +99,10 @@ namespace ServiceStandIn
                 try { context = listener.GetContext(); }
                 catch (Exception) { return; }
                 string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+                // the path and query as sent: Mono's Request.Url unescapes them (%23, %2F) before parsing
+                string[] url = context.Request.RawUrl.Split(new[] { '?' }, 2);
                 string reply;
-                try { reply = Answer(context.Request.HttpMethod, context.Request.Url.AbsolutePath, HttpUtility.ParseQueryString(context.Request.Url.Query), body); }
+                try { reply = Answer(context.Request.HttpMethod, url[0], HttpUtility.ParseQueryString(url.Length > 1 ? url[1] : ""), body); }
                 catch (Exception e) { reply = Error(e.Message); }
                 byte[] bytes = Encoding.UTF8.GetBytes(reply);
                 context.Response.StatusCode = 200;

@@ -69,6 +69,7 @@ public class EquipmentTests
         Assert.Contains(CalneVik.getEquipmentList(), e => e.id == id && e.title == "Pump 1");
 
         Assert.True(loaded.Delete());
+        Assert.False(loaded.Delete());
         Assert.Throws<CalneVik.RallatiaObjectNotFoundException>(() => new CalneVik.Equipment(id));
     }
 
@@ -84,9 +85,9 @@ public class EquipmentTests
         Assert.Equal(flow.id, CalneVik.getEquipmentAttributeID("ET-FLOW"));
         Assert.Contains(CalneVik.getEquipmentAttributeList(), a => a.id == flow.id && a.options.Count == 2);
 
-        CalneVik.EquipmentType type = TypeWith("ET-TYPE", flow, Attribute("ET-HEAD"));
-        Assert.Equal(type.id, CalneVik.getEquipmentTypeID("ET-TYPE"));
-        Assert.Equal(new[] { "ET-FLOW", "ET-HEAD" }, new CalneVik.EquipmentType("ET-TYPE").equipmentAttributes.Select(a => a.external_ref));
+        CalneVik.EquipmentType type = TypeWith("ET-TYPE #2", flow, Attribute("ET-HEAD"));
+        Assert.Equal(type.id, CalneVik.getEquipmentTypeID("ET-TYPE #2"));
+        Assert.Equal(new[] { "ET-FLOW", "ET-HEAD" }, new CalneVik.EquipmentType("ET-TYPE #2").equipmentAttributes.Select(a => a.external_ref));
         Assert.True(type.RemoveEquipmentAttribute(flow.id));
         Assert.Equal(new[] { "ET-HEAD" }, type.getAttributes().Select(a => a.external_ref));
         Assert.Throws<CalneVik.RallatiaObjectNotFoundException>(() => type.RemoveEquipmentAttribute(flow.id));
@@ -100,6 +101,8 @@ public class EquipmentTests
         Assert.Equal(new[] { "Is it safe?" }, type.getEquipmentTypeQuestions().Select(q => q.field_name));
         Assert.Equal(new[] { "yes" }, type.getEquipmentTypeQuestions()[0].options);
         Assert.Equal("Is it safe?", new CalneVik.EquipmentTypeQuestion(JObject.Parse(question.asJSON())).field_name);
+        Assert.Equal(new[] { "yes" }, new CalneVik.EquipmentTypeQuestion(JObject.Parse("{\"field_name\":\"Safe?\",\"options\":[\"yes\"]}")).options);
+        Assert.Throws<CalneVik.ValidationFailureException>(() => new CalneVik.EquipmentTypeQuestion { id = 99999, field_name = "Gone" }.Save());
 
         CalneVik.EquipmentType copy = new CalneVik.EquipmentType { external_ref = "ET-COPY", title = "Copy" };
         copy.Save();
@@ -137,6 +140,7 @@ public class EquipmentTests
         Assert.Equal("B", new CalneVik.MasterEquipment(id).attributeValues.Single().value);
 
         Assert.True(loaded.Delete());
+        Assert.False(loaded.Delete());
         Assert.Throws<CalneVik.RallatiaObjectNotFoundException>(() => new CalneVik.MasterEquipment(id));
     }
 
@@ -148,7 +152,7 @@ public class EquipmentTests
         site.Save();
         site.addEquipment(equipment);
         Assert.Empty(equipment.getActiveEquipmentTasks());
-        CalneVik.EquipmentTask oil = new CalneVik.EquipmentTask { text = "Oil", quantity = 2, external_ref = "OIL" };
+        CalneVik.EquipmentTask oil = new CalneVik.EquipmentTask { text = "Oil", quantity = 2, external_ref = "OIL #5" };
         equipment.AddEquipmentTask(oil);
         equipment.AddEquipmentTask(new CalneVik.EquipmentTask { text = "Check", external_ref = "CHECK" });
         Assert.Equal(2, equipment.getActiveEquipmentTasks().Count);
@@ -157,9 +161,14 @@ public class EquipmentTests
         Assert.True(loaded.IsComplete);
         loaded.Save();
         Assert.Equal(new[] { "Check" }, equipment.getActiveEquipmentTasks().Select(t => t.text));
-        Assert.Equal(new[] { oil.id }, equipment.getEquipmentTasksByExtRef("OIL").Select(t => t.id));
+        Assert.Equal(new[] { oil.id }, equipment.getEquipmentTasksByExtRef("OIL #5").Select(t => t.id));
         Assert.True(new CalneVik.EquipmentTask(equipment.getEquipmentTasksByExtRef("CHECK")[0].id).Delete());
         Assert.Empty(equipment.getActiveEquipmentTasks());
+        CalneVik.EquipmentTask grease = new CalneVik.EquipmentTask { equipment_id = equipment.id, text = "Grease" };
+        grease.Save();
+        Assert.Equal(new[] { "Grease" }, equipment.getActiveEquipmentTasks().Select(t => t.text));
+        Assert.True(grease.Delete());
+        Assert.False(grease.Delete());
 
         CalneVik.SiteTask sweep = new CalneVik.SiteTask { text = "Sweep", external_ref = "SWEEP" };
         site.AddSiteTask(sweep);
@@ -170,7 +179,11 @@ public class EquipmentTests
         done.Save();
         Assert.Empty(site.getActiveSiteTasks());
         Assert.True(done.Delete());
+        Assert.False(done.Delete());
         Assert.Empty(site.getSiteTasksByExtRef("SWEEP"));
+        CalneVik.SiteTask mop = new CalneVik.SiteTask { site_id = site.id, text = "Mop" };
+        mop.Save();
+        Assert.Equal(new[] { "Mop" }, site.getActiveSiteTasks().Select(t => t.text));
 
         CalneVik.Job job = ServiceFixture.SavedJob("TASK-JOB");
         CalneVik.JobTask paint = new CalneVik.JobTask { text = "Paint", quantity = 3, external_ref = "PAINT" };
@@ -181,6 +194,10 @@ public class EquipmentTests
         painted.Save();
         Assert.Equal(1, job.getJobTasksByExtRef("PAINT")[0].quantity_done);
         Assert.True(painted.Delete());
+        Assert.False(painted.Delete());
         Assert.Empty(job.getJobTasks());
+        CalneVik.JobTask sand = new CalneVik.JobTask { job_id = job.id, text = "Sand" };
+        sand.Save();
+        Assert.Equal(new[] { "Sand" }, job.getJobTasks().Select(t => t.text));
     }
 }
