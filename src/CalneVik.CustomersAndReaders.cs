@@ -736,7 +736,7 @@ namespace MiroVio
 
         public static Int32 getTimesheetFirstDay()
         {
-            Int32 mylis = 0;
+            Int32 firstDay = 0;
             string result = getTimesheets("first_day");
             // Parsing happens outside the try. A non-object response throws, while only a missing
             // or bad field gives 0.
@@ -745,14 +745,14 @@ namespace MiroVio
             {
                 // The empty object name reads "first_day" from the root of the response. A missing
                 // field returns -1 without throwing, so the catch does not make it 0.
-                mylis = getJSONObjectInt(rootObj, "", "first_day");
+                firstDay = getJSONObjectInt(rootObj, "", "first_day");
             }
             catch (Exception)
             {
-                mylis = 0;
+                firstDay = 0;
             }
 
-            return mylis;
+            return firstDay;
         }
 
 

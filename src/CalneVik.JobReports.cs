@@ -50,10 +50,10 @@ namespace MiroVio
                     // item, keyed by item name.
                     if (JObj["Answers"] is JObject)
                     {
-                        JObject JBriefItems = (JObject)JObj["Answers"];
+                        JObject JAnswerItems = (JObject)JObj["Answers"];
                         // JObject keeps document order, so jobReportItems follows the order the
                         // service sent. The Find and FindLast lookups below depend on that order.
-                        foreach (KeyValuePair<String, JToken> pair in JBriefItems) //iterate over the job items
+                        foreach (KeyValuePair<String, JToken> pair in JAnswerItems) //iterate over the job items
                         {
                             String questionItemName = pair.Key;
                             JToken jtQuestion = pair.Value;

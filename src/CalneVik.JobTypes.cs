@@ -24,7 +24,7 @@ namespace MiroVio
             {
                 // Every property is always sent, including unset ones, so the service receives the
                 // full record on each save or workflow call.
-                JObject joQuesion = new JObject(
+                JObject jobType = new JObject(
                    new JProperty("id", id),
                    new JProperty("external_ref", external_ref),
                    new JProperty("name", name),
@@ -47,7 +47,7 @@ namespace MiroVio
                        );
 
                 //Create JSON array of requested parameters.
-                JObject json = new JObject(new JProperty("JobType", joQuesion));
+                JObject json = new JObject(new JProperty("JobType", jobType));
 
                 return json.ToString();
             }
@@ -181,7 +181,7 @@ namespace MiroVio
                 string json = getJobTypeWorkflows(this.id);
                 JObject data = JObject.Parse(json);
                 JArray Workflows = (JArray)data["Workflow"];
-                int count = ((JContainer)Workflows).Count;
+                int count = Workflows.Count;
                 for (int i = 0; i < count; i++)
                 {
                     JObject wfJSON = (JObject)Workflows[i];
@@ -205,13 +205,13 @@ namespace MiroVio
                 // This endpoint returns a bare JSON array, not an object like the workflow call,
                 // so each item is wrapped under "JobQuestion" for its constructor.
                 JArray Questions = JArray.Parse(json);
-                int count = ((JContainer)Questions).Count;
+                int count = Questions.Count;
                 for (int i = 0; i < count; i++)
                 {
                     JObject jqJSON = (JObject)Questions[i];
-                    JObject wf_newJSON = new JObject(
+                    JObject jq_newJSON = new JObject(
                         new JProperty("JobQuestion", jqJSON));
-                    JobQuestion jq = new JobQuestion(wf_newJSON);
+                    JobQuestion jq = new JobQuestion(jq_newJSON);
                     jqList.Add(jq);
                 }
 
@@ -225,15 +225,15 @@ namespace MiroVio
                 List<JobScheduleQuestion> jqList = new List<JobScheduleQuestion>();
                 string json = getJobTypePostQuestionList(this.id);
                 JArray Questions = JArray.Parse(json);
-                int count = ((JContainer)Questions).Count;
+                int count = Questions.Count;
                 for (int i = 0; i < count; i++)
                 {
                     // Items are wrapped under "JobScheduleQuestion" so the constructor can find
                     // their fields.
                     JObject jqJSON = (JObject)Questions[i];
-                    JObject wf_newJSON = new JObject(
+                    JObject jq_newJSON = new JObject(
                         new JProperty("JobScheduleQuestion", jqJSON));
-                    JobScheduleQuestion jq = new JobScheduleQuestion(wf_newJSON);
+                    JobScheduleQuestion jq = new JobScheduleQuestion(jq_newJSON);
                     jqList.Add(jq);
                 }
 
@@ -596,7 +596,7 @@ namespace MiroVio
                             returnString = DateTime.ParseExact(answer, "yyyy-MM-dd",
                                 System.Globalization.CultureInfo.InvariantCulture).ToString("dd/MM/yyyy");
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
                             returnString = "";
                         }
@@ -620,7 +620,7 @@ namespace MiroVio
                     int optionIndex = Convert.ToInt16(answer);
                     return options[optionIndex];
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     return string.Empty;
                 }
@@ -711,13 +711,13 @@ namespace MiroVio
 
             public List<Prompt> getRoutes()
             {
-                List<Prompt> pm = new List<Prompt>();
+                List<Prompt> routeList = new List<Prompt>();
                 string jsonRoutes = getPersonnelRoutes(id);
                 // A null response gives an empty list, not an exception.
                 if (jsonRoutes != null)
                 {
                     JArray jp = JArray.Parse(jsonRoutes);
-                    int counter = ((JContainer)jp).Count;
+                    int counter = jp.Count;
 
                     for (int i = 0; i < counter; i++)
                     {
@@ -726,11 +726,11 @@ namespace MiroVio
                         // Only prompt_option_id is kept from each route entry. It is stored as the
                         // Prompt id, which matches the shape that asJSON sends back.
                         prompt.id = getJSONObjectInt(jo, "", "prompt_option_id");
-                        pm.Add(prompt);
+                        routeList.Add(prompt);
                     }
 
                 }
-                return pm;
+                return routeList;
             }
 
             public PersonnelDetail()
@@ -753,7 +753,7 @@ namespace MiroVio
                     string json = getPersonnelDetail(extref);
                     assignJSON(json);
                 }
-                catch (RallatiaObjectNotFoundException ex) //No matches
+                catch (RallatiaObjectNotFoundException) //No matches
                 {
                     this.external_ref = "";
                     this.status = 0;

@@ -270,7 +270,7 @@ namespace MiroVio
                 // Booleans go out as 1 or 0, not true or false. Scalar fields sit inside a
                 // "ReportQuestion" wrapper object, and the lists sit beside that wrapper at the
                 // top level. This is the same shape assignJSON reads back.
-                JObject authenticate = new JObject(
+                JObject fields = new JObject(
                     new JProperty("id", this.id),
                     new JProperty("field_name", this.field_name),
                     new JProperty("field_type", this.field_type),
@@ -290,7 +290,7 @@ namespace MiroVio
                 );
                 // The top-level keys here are the ones assignJSON looks up directly on the reply,
                 // so renaming one breaks the round trip.
-                JObject body = new JObject(new JProperty("ReportQuestion", authenticate));
+                JObject body = new JObject(new JProperty("ReportQuestion", fields));
 
                 body.Add(new JProperty("options", this.options));
                 body.Add(new JProperty("reasons", this.reasons));
@@ -355,7 +355,7 @@ namespace MiroVio
                         if (this.id == 0) this.id = Convert.ToInt32((string)responseValues["id"]);
                     }
                 }
-                catch (System.Exception e)
+                catch (System.Exception)
                 {
                     return false;
                 }
@@ -710,7 +710,7 @@ namespace MiroVio
             {
                 // Booleans are encoded as 1 or 0. entity_type is expected to be one of the
                 // EntityTypes strings, but that is not checked here.
-                JObject authenticate = new JObject(
+                JObject fields = new JObject(
                     new JProperty("id", this.id),
                     new JProperty("entity_type", this.entity_type),
                     new JProperty("field_name", this.field_name),
@@ -725,7 +725,7 @@ namespace MiroVio
                     new JProperty("external_ref", this.external_ref)
                 );
                 // The lists are added beside the wrapper, matching the layout assignJSON reads.
-                JObject body = new JObject(new JProperty("EntityQuestion", authenticate));
+                JObject body = new JObject(new JProperty("EntityQuestion", fields));
 
                 body.Add(new JProperty("options", this.options));
                 body.Add(new JProperty("reasons", this.reasons));
@@ -773,7 +773,7 @@ namespace MiroVio
                         if (this.id == 0) this.id = Convert.ToInt32((string)responseValues["id"]);
                     }
                 }
-                catch (System.Exception e)
+                catch (System.Exception)
                 {
                     return false;
                 }
@@ -867,16 +867,16 @@ namespace MiroVio
                 // The reply is expected to hold an array under "WorkbookCode". If the key is
                 // missing, the Count below throws NullReferenceException. An empty array gives an
                 // empty list.
-                JArray unassignedValues = (JArray)JObject.Parse(JSON)["WorkbookCode"];
-                int workbookCodeCount = unassignedValues.Count;
+                JArray workbookCodes = (JArray)JObject.Parse(JSON)["WorkbookCode"];
+                int workbookCodeCount = workbookCodes.Count;
                 for (int i = 0; i < workbookCodeCount; i++)
                 {
-                    JObject wbcvalues = (JObject)unassignedValues[i];
+                    JObject wbcvalues = (JObject)workbookCodes[i];
                     // Each element is rewrapped as {"WorkbookCode": {...}}, the same shape a
                     // single-code reply has. This lets one WorkbookCode constructor serve both
                     // paths.
-                    JObject va = new JObject(new JProperty("WorkbookCode", wbcvalues));
-                    WorkbookCode workbookCode = new WorkbookCode(va);
+                    JObject wrapped = new JObject(new JProperty("WorkbookCode", wbcvalues));
+                    WorkbookCode workbookCode = new WorkbookCode(wrapped);
                     workbookCodesList.Add(workbookCode);
                 }
                 return workbookCodesList;
@@ -893,9 +893,7 @@ namespace MiroVio
                 // still in its wrapped form.
                 var JSON = CalneVik.getWorkbookWorkbookCode(this.id, code);
                 JObject values = JObject.Parse(JSON);
-                WorkbookCode assignedValues = new WorkbookCode(values);
-
-                return assignedValues;
+                return new WorkbookCode(values);
             }
 
             /// <summary>
@@ -1168,7 +1166,7 @@ namespace MiroVio
                         if (this.id == 0) this.id = Convert.ToInt32((string)responseValues["id"]);
                     }
                 }
-                catch (System.Exception e)
+                catch (System.Exception)
                 {
                     return false;
                 }

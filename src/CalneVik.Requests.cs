@@ -20,8 +20,8 @@ namespace MiroVio
             string json = listnewJobReportsAuditLogID(lastNewReportAuditLogID);
             if (json == null) return jcL;
             JArray jarray = JArray.Parse(json);
-            int capacity = jarray.Count;
-            for (int i = 0; i < capacity; i++)
+            int count = jarray.Count;
+            for (int i = 0; i < count; i++)
             {
                 JObject jo = (JObject)jarray[i];
                 JobChange jc = new JobChange();
@@ -375,16 +375,16 @@ namespace MiroVio
             List<Customer> customerList = new List<Customer>();
             string json = getCustomers();
             JArray jarray = JArray.Parse(json);
-            int capacity = jarray.Count;
-            for (int i = 0; i < capacity; i++)
+            int count = jarray.Count;
+            for (int i = 0; i < count; i++)
             {
                 JObject jo = (JObject)jarray[i];
                 // Only records whose status reads as 0 are kept, so any other status value is
                 // dropped from the list.
                 if (getJSONObjectInt(jo, "Customer", "status") == 0)
                 {
-                    Customer jobCustomer = new Customer(jo);
-                    customerList.Add(jobCustomer);
+                    Customer customer = new Customer(jo);
+                    customerList.Add(customer);
                 }
             }
             return customerList;
@@ -394,15 +394,15 @@ namespace MiroVio
             List<Contact> contactList = new List<Contact>();
             string json = getContacts();
             JArray jarray = JArray.Parse(json);
-            int capacity = jarray.Count;
-            for (int i = 0; i < capacity; i++)
+            int count = jarray.Count;
+            for (int i = 0; i < count; i++)
             {
                 JObject jo = (JObject)jarray[i];
                 // The same status filter is used as for customers: only status 0 is kept.
                 if (getJSONObjectInt(jo, "Contact", "status") == 0)
                 {
-                    Contact jobContact = new Contact(jo);
-                    contactList.Add(jobContact);
+                    Contact contact = new Contact(jo);
+                    contactList.Add(contact);
                 }
             }
             return contactList;
@@ -412,15 +412,15 @@ namespace MiroVio
             List<Site> siteList = new List<Site>();
             string json = getSites();
             JArray jarray = JArray.Parse(json);
-            int capacity = jarray.Count;
-            for (int i = 0; i < capacity; i++)
+            int count = jarray.Count;
+            for (int i = 0; i < count; i++)
             {
                 JObject jo = (JObject)jarray[i];
                 // The same status filter applies, keeping only status 0 sites.
                 if (getJSONObjectInt(jo, "Site", "status") == 0)
                 {
-                    Site jobSite = new Site(jo);
-                    siteList.Add(jobSite);
+                    Site site = new Site(jo);
+                    siteList.Add(site);
                 }
             }
             return siteList;
@@ -432,16 +432,16 @@ namespace MiroVio
             List<Equipment> EquipmentList = new List<Equipment>();
             string json = getEquipments();
             JArray jarray = JArray.Parse(json);
-            int capacity = jarray.Count;
-            for (int i = 0; i < capacity; i++)
+            int count = jarray.Count;
+            for (int i = 0; i < count; i++)
             {
                 JObject jo = (JObject)jarray[i];
                 // Only status 0 equipment is kept. The false argument is passed to the Equipment
                 // constructor for every entry in this list.
                 if (getJSONObjectInt(jo, "Equipment", "status") == 0)
                 {
-                    Equipment jobEquipment = new Equipment(jo, false);
-                    EquipmentList.Add(jobEquipment);
+                    Equipment equipment = new Equipment(jo, false);
+                    EquipmentList.Add(equipment);
                 }
             }
             return EquipmentList;
@@ -452,25 +452,25 @@ namespace MiroVio
             List<EquipmentAttribute> EquipmentAttributeList = new List<EquipmentAttribute>();
             string json = getEquipmentAttributes();
             JArray jarray = JArray.Parse(json);
-            int capacity = jarray.Count;
-            for (int i = 0; i < capacity; i++)
+            int count = jarray.Count;
+            for (int i = 0; i < count; i++)
             {
                 JObject jo = (JObject)jarray[i];
                 // An attribute object is created for every entry, but only status 0 entries are
                 // filled in and added.
-                EquipmentAttribute jobEquipmentAttribute = new EquipmentAttribute();
+                EquipmentAttribute equipmentAttribute = new EquipmentAttribute();
                 if (getJSONObjectInt(jo, "EquipmentAttribute", "status") == 0)
                 {
-                    jobEquipmentAttribute.id = getJSONObjectInt(jo, "EquipmentAttribute", "id");
-                    jobEquipmentAttribute.external_ref = getJSONObjectString(jo, "EquipmentAttribute", "external_ref");
-                    jobEquipmentAttribute.field_name = getJSONObjectString(jo, "EquipmentAttribute", "field_name");
-                    jobEquipmentAttribute.field_type = getJSONObjectString(jo, "EquipmentAttribute", "field_type");
-                    jobEquipmentAttribute.cake_params = getJSONObjectString(jo, "EquipmentAttribute", "cake_params");
-                    jobEquipmentAttribute.created = getJSONObjectDateTime(jo, "EquipmentAttribute", "created");
-                    jobEquipmentAttribute.modified = getJSONObjectDateTime(jo, "EquipmentAttribute", "modified");
+                    equipmentAttribute.id = getJSONObjectInt(jo, "EquipmentAttribute", "id");
+                    equipmentAttribute.external_ref = getJSONObjectString(jo, "EquipmentAttribute", "external_ref");
+                    equipmentAttribute.field_name = getJSONObjectString(jo, "EquipmentAttribute", "field_name");
+                    equipmentAttribute.field_type = getJSONObjectString(jo, "EquipmentAttribute", "field_type");
+                    equipmentAttribute.cake_params = getJSONObjectString(jo, "EquipmentAttribute", "cake_params");
+                    equipmentAttribute.created = getJSONObjectDateTime(jo, "EquipmentAttribute", "created");
+                    equipmentAttribute.modified = getJSONObjectDateTime(jo, "EquipmentAttribute", "modified");
                     // A new attribute starts with a non-null options list even when the JSON has
                     // no options. Callers can therefore iterate without a null check.
-                    if (jobEquipmentAttribute.options == null) jobEquipmentAttribute.options = new List<string>();
+                    if (equipmentAttribute.options == null) equipmentAttribute.options = new List<string>();
                     // "options" is read from the top level of the entry, not through the
                     // "EquipmentAttribute" section used for the other fields. A non-array value
                     // there makes the cast throw.
@@ -482,10 +482,10 @@ namespace MiroVio
                             // Each option is stored as the token's ToString text. For a JSON
                             // string that gives the text without quotes, and for other token types
                             // their JSON form.
-                            jobEquipmentAttribute.options.Add(ojarray[j].ToString());
+                            equipmentAttribute.options.Add(ojarray[j].ToString());
                         }
                     }
-                    EquipmentAttributeList.Add(jobEquipmentAttribute);
+                    EquipmentAttributeList.Add(equipmentAttribute);
                 }
             }
             return EquipmentAttributeList;
@@ -496,21 +496,21 @@ namespace MiroVio
         /// </summary>
         public static List<EquipmentType> getEquipmentTypeList()
         {
-            List<EquipmentType> jobEquipmentTypeList = new List<EquipmentType>();
+            List<EquipmentType> equipmentTypeList = new List<EquipmentType>();
             string json = getEquipmentTypes();
             JArray jarray = JArray.Parse(json);
-            int capacity = jarray.Count;
-            for (int i = 0; i < capacity; i++)
+            int count = jarray.Count;
+            for (int i = 0; i < count; i++)
             {
                 JObject jo = (JObject)jarray[i];
-                EquipmentType jobEquipmentType = new EquipmentType();
-                jobEquipmentType.id = getJSONObjectInt(jo, "EquipmentType", "id");
-                jobEquipmentType.external_ref = getJSONObjectString(jo, "EquipmentType", "external_ref");
-                jobEquipmentType.title = getJSONObjectString(jo, "EquipmentType", "title");
-                jobEquipmentType.created = getJSONObjectDateTime(jo, "EquipmentType", "created");
-                jobEquipmentTypeList.Add(jobEquipmentType);
+                EquipmentType equipmentType = new EquipmentType();
+                equipmentType.id = getJSONObjectInt(jo, "EquipmentType", "id");
+                equipmentType.external_ref = getJSONObjectString(jo, "EquipmentType", "external_ref");
+                equipmentType.title = getJSONObjectString(jo, "EquipmentType", "title");
+                equipmentType.created = getJSONObjectDateTime(jo, "EquipmentType", "created");
+                equipmentTypeList.Add(equipmentType);
             }
-            return jobEquipmentTypeList;
+            return equipmentTypeList;
         }
 
         /// <summary>
@@ -521,8 +521,8 @@ namespace MiroVio
             List<EntityQuestion> entityQuestionList = new List<EntityQuestion>();
             string json = getEntityQuestions(entity_type);
             JArray jarray = JArray.Parse(json);
-            int capacity = jarray.Count;
-            for (int i = 0; i < capacity; i++)
+            int count = jarray.Count;
+            for (int i = 0; i < count; i++)
             {
                 JObject jo = (JObject)jarray[i];
                 EntityQuestion entityQuestion = new EntityQuestion(jo);
@@ -539,8 +539,8 @@ namespace MiroVio
             List<JobType> jobTypeList = new List<JobType>();
             string json = getJobTypes();
             JArray jarray = JArray.Parse(json);
-            int capacity = jarray.Count;
-            for (int i = 0; i < capacity; i++)
+            int count = jarray.Count;
+            for (int i = 0; i < count; i++)
             {
                 JObject jo = (JObject)jarray[i];
                 JobType jobType = new JobType();
@@ -601,8 +601,8 @@ namespace MiroVio
             List<Worklocation> worklocationList = new List<Worklocation>();
             string json = getWorklocations();
             JArray jarray = JArray.Parse(json);
-            int capacity = jarray.Count;
-            for (int i = 0; i < capacity; i++)
+            int count = jarray.Count;
+            for (int i = 0; i < count; i++)
             {
                 JObject jo = (JObject)jarray[i];
                 if (getJSONObjectInt(jo, "Worklocation", "status") == 0)

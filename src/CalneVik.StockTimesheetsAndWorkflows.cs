@@ -935,9 +935,7 @@ namespace MiroVio
 						new JProperty("status", this.status),
 						new JProperty("created", this.created == DateTime.MinValue ? null : created.ToString("yyyy-MM-dd HH:mm:ss")));
 
-				JObject xx = new JObject(new JProperty("Workflow", w));
-
-				return xx.ToString();
+				return new JObject(new JProperty("Workflow", w)).ToString();
 			}
 
 			/// <summary>
@@ -949,9 +947,9 @@ namespace MiroVio
 			{
 				// The only rule checked here is that name is neither null nor empty. A name made
 				// of whitespace passes.
-				string extend = "";
-				if (name == string.Empty || name == null) extend = "Name cannot be blank";
-				if (extend != "") throw new ValidationFailureException(extend);
+				string errors = "";
+				if (name == string.Empty || name == null) errors = "Name cannot be blank";
+				if (errors != "") throw new ValidationFailureException(errors);
 				return true;
 			}
 
@@ -1003,8 +1001,8 @@ namespace MiroVio
 					JObject o = (JObject)wss[i];
 					// Each element is rewrapped under "WorkSection" because WorkSection.assignJSON
 					// reads its fields from inside that key.
-					JObject oo = new JObject(new JProperty("WorkSection", o));
-					WorkSection ws = new WorkSection(oo);
+					JObject wrapped = new JObject(new JProperty("WorkSection", o));
+					WorkSection ws = new WorkSection(wrapped);
 					toReturn.Add(ws);
 				}
 				return toReturn;
@@ -1309,9 +1307,7 @@ namespace MiroVio
 						new JProperty("visible_locked", this.visible_locked ? 1 : 0),
 						new JProperty("created", this.created == DateTime.MinValue ? null : created.ToString("yyyy-MM-dd HH:mm:ss")));
 
-				JObject xx = new JObject(new JProperty("WorkSection", wo));
-
-				return xx.ToString();
+				return new JObject(new JProperty("WorkSection", wo)).ToString();
 			}
 
 			/// <summary>
@@ -1321,9 +1317,9 @@ namespace MiroVio
 			/// <returns>True if valid, throws a ValidationFailureException exception if not</returns>
 			public bool Validate()
 			{
-				string extend = "";
-				if (name == string.Empty || name == null) extend = "Name cannot be blank";
-				if (extend != "") throw new ValidationFailureException(extend);
+				string errors = "";
+				if (name == string.Empty || name == null) errors = "Name cannot be blank";
+				if (errors != "") throw new ValidationFailureException(errors);
 				return true;
 			}
 
@@ -1408,13 +1404,13 @@ namespace MiroVio
 				JObject values = JObject.Parse(res);
 				// The questions arrive as a bare array under "ReportQuestion", and each one is
 				// wrapped under that key again before construction.
-				JArray wss = (JArray)values["ReportQuestion"];
-				for (int i = 0; i < wss.Count; i++)
+				JArray questions = (JArray)values["ReportQuestion"];
+				for (int i = 0; i < questions.Count; i++)
 				{
-					JObject o = (JObject)wss[i];
-					JObject oo = new JObject(new JProperty("ReportQuestion", o));
-					ReportQuestion ws = new ReportQuestion(oo);
-					toReturn.Add(ws);
+					JObject o = (JObject)questions[i];
+					JObject wrapped = new JObject(new JProperty("ReportQuestion", o));
+					ReportQuestion question = new ReportQuestion(wrapped);
+					toReturn.Add(question);
 				}
 				return toReturn;
 			}

@@ -79,8 +79,8 @@ namespace MiroVio
             }
             private void assignJSON(String JSON)
             {
-                JObject job = JObject.Parse(JSON);
-                assignJSON(job);
+                JObject values = JObject.Parse(JSON);
+                assignJSON(values);
             }
             private void assignJSON(JObject values)
             {
@@ -262,8 +262,8 @@ namespace MiroVio
             }
             private void assignJSON(String JSON)
             {
-                JObject job = JObject.Parse(JSON);
-                assignJSON(job);
+                JObject values = JObject.Parse(JSON);
+                assignJSON(values);
             }
             private void assignJSON(JObject values)
             {

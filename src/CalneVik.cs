@@ -27,8 +27,8 @@ namespace MiroVio
             {
                 try
                 {
-                    JObject ScheduledJobTypeField = (JObject)returnValue["Fields"];
-                    validationMessage = ScheduledJobTypeField.ToString();
+                    JObject fields = (JObject)returnValue["Fields"];
+                    validationMessage = fields.ToString();
                 }
                 catch (Exception)
                 {
@@ -416,11 +416,6 @@ namespace MiroVio
 
             string strResponseValue = PostRequest(getrequrl, post.ToString());
 
-            // The parsed result is not used; a body that is not JSON makes this throw before the
-            // Error check below.
-            JObject ResponseRecord = JObject.Parse(strResponseValue);
-
-
             try
             {
                 JObject ResponseReturnValues = JObject.Parse(strResponseValue);
@@ -455,9 +450,6 @@ namespace MiroVio
             // The array is sent whole as one request body, so all items are accepted or reported
             // together.
             string strResponseValue = PostRequest(getrequrl, equipments.ToString());
-
-            JObject ResponseRecord = JObject.Parse(strResponseValue);
-
 
             try
             {
@@ -564,13 +556,9 @@ namespace MiroVio
 
         public static int getJobPriorityID(string priorityDesc)
         {
-            // 0 is returned when no priority has this description, so 0 must not be a real
-            // priority id.
-            int priority = 0;
-
-            string jop = getJobPriorities();
-            JObject jobs = JObject.Parse(jop);
-            foreach (KeyValuePair<string, JToken> pair in jobs)
+            string prioritiesJSON = getJobPriorities();
+            JObject priorities = JObject.Parse(prioritiesJSON);
+            foreach (KeyValuePair<string, JToken> pair in priorities)
             {
                 // Each value is cast to a string and compared case-sensitively; the first match
                 // wins if descriptions repeat.
@@ -578,16 +566,16 @@ namespace MiroVio
                     return Convert.ToInt32(pair.Key);
             }
 
-            return priority;
+            // 0 is returned when no priority has this description, so 0 must not be a real
+            // priority id.
+            return 0;
            
         }
         public static string getJobPriorityDesc(int priorityID)
         {
-            string priority = null;
-
-            string jop = getJobPriorities();
-            JObject jobs = JObject.Parse(jop);
-            foreach (KeyValuePair<string, JToken> pair in jobs)
+            string prioritiesJSON = getJobPriorities();
+            JObject priorities = JObject.Parse(prioritiesJSON);
+            foreach (KeyValuePair<string, JToken> pair in priorities)
             {
                 // Every key must be an integer string; a non-numeric key makes Convert.ToInt32
                 // throw.
@@ -598,7 +586,7 @@ namespace MiroVio
             }
 
             // Null when no priority has this id.
-            return priority;
+            return null;
 
         }
 
@@ -663,24 +651,24 @@ namespace MiroVio
                 throw new RallatiaObjectNotFoundException("Lone workers Not Found");
             else
             {
-                List<PersonnelLoneWorker> loclist = new List<PersonnelLoneWorker>();
+                List<PersonnelLoneWorker> loneWorkerList = new List<PersonnelLoneWorker>();
                 JArray DetailsArray = JArray.Parse(strResponseValue);
                 int arraysize = DetailsArray.Count;
                 for (int index = 0; index < arraysize; index++)
                 {
                     JObject Details = (JObject)DetailsArray[index];
-                    PersonnelLoneWorker per_loc = new PersonnelLoneWorker();
+                    PersonnelLoneWorker loneWorker = new PersonnelLoneWorker();
 
                     // get fields
-                    per_loc.id = getJSONObjectInt(Details, "", "id");
-                    per_loc.personnel_id = getJSONObjectInt(Details, "", "personnel_detail_id");
-                    per_loc.lone_status = getJSONObjectString(Details, "", "lone_status");
+                    loneWorker.id = getJSONObjectInt(Details, "", "id");
+                    loneWorker.personnel_id = getJSONObjectInt(Details, "", "personnel_detail_id");
+                    loneWorker.lone_status = getJSONObjectString(Details, "", "lone_status");
                     // Read the same way as the location timestamp.
-                    per_loc.lone_timestamp = getJSONObjectDateTime(Details, "", "lone_timestamp");
+                    loneWorker.lone_timestamp = getJSONObjectDateTime(Details, "", "lone_timestamp");
 
-                    loclist.Add(per_loc);
+                    loneWorkerList.Add(loneWorker);
                 }
-                return loclist;
+                return loneWorkerList;
             }
 
         }
@@ -1037,7 +1025,7 @@ namespace MiroVio
             string strResponseValue = GetRequest(getrequrl);
 
             if (strResponseValue == errorRecordNotFound)
-                throw new RallatiaObjectNotFoundException("Equipment Type With ExtRef:" + extref.ToString() + " Not Found");
+                throw new RallatiaObjectNotFoundException("Equipment Type With ExtRef:" + extref + " Not Found");
             else return strResponseValue;
         }
 
@@ -1142,7 +1130,7 @@ namespace MiroVio
             string strResponseValue = GetRequest(getrequrl);
 
             if (strResponseValue == errorRecordNotFound)
-                throw new RallatiaObjectNotFoundException("Equipment Attribute ExtRef:" + equipmentattributeExtRef.ToString() + " Not Found");
+                throw new RallatiaObjectNotFoundException("Equipment Attribute ExtRef:" + equipmentattributeExtRef + " Not Found");
             else return strResponseValue;
         }
 
@@ -1285,7 +1273,7 @@ namespace MiroVio
 
             // Here not-found throws even though the by-id form returns null for no tasks.
             if (strResponseValue == errorRecordNotFound)
-                throw new RallatiaObjectNotFoundException("EquipmentTask ExtRef: " + extref.ToString() + " Not Found For Equipment ExtRef: " + equipmentExtRef);
+                throw new RallatiaObjectNotFoundException("EquipmentTask ExtRef: " + extref + " Not Found For Equipment ExtRef: " + equipmentExtRef);
             else return strResponseValue;
         }
         

@@ -120,18 +120,18 @@ namespace MiroVio
             /// </summary>
             public List<EquipmentAttribute> getAttributes()
             {
-                List<EquipmentAttribute> templateList = new List<EquipmentAttribute>();
+                List<EquipmentAttribute> attributeList = new List<EquipmentAttribute>();
                 string JSON = getEquipmentTypeAttributesData(this.id);
-                JArray jsonFormAttributes = JArray.Parse(JSON);
-                int numJobs = jsonFormAttributes.Count;
-                for (int jobRecordIndex = 0; jobRecordIndex < numJobs; jobRecordIndex++)
+                JArray jsonAttributes = JArray.Parse(JSON);
+                int numAttributes = jsonAttributes.Count;
+                for (int attributeIndex = 0; attributeIndex < numAttributes; attributeIndex++)
                 {
-                    JObject aJob = (JObject)jsonFormAttributes[jobRecordIndex];
-                    EquipmentAttribute newEquipmentAttribute = new EquipmentAttribute(aJob);
-                    templateList.Add(newEquipmentAttribute);
+                    JObject anAttribute = (JObject)jsonAttributes[attributeIndex];
+                    EquipmentAttribute newEquipmentAttribute = new EquipmentAttribute(anAttribute);
+                    attributeList.Add(newEquipmentAttribute);
                 }
 
-                return templateList;
+                return attributeList;
             }
 
             /// <summary>
@@ -140,20 +140,20 @@ namespace MiroVio
             /// </summary>
             public List<EquipmentTypeQuestion> getEquipmentTypeQuestions()
             {
-                List<EquipmentTypeQuestion> templateList = new List<EquipmentTypeQuestion>();
+                List<EquipmentTypeQuestion> questionList = new List<EquipmentTypeQuestion>();
                 string JSON = CalneVik.getEquipmentTypeQuestions(this.id);
                 JObject jsonResult = JObject.Parse(JSON);
-                JArray jsonFormRecords = (JArray)(jsonResult["EquipmentTypeQuestion"]);
-                int numForms = jsonFormRecords.Count;
-                for (int formRecordIndex = 0; formRecordIndex < numForms; formRecordIndex++)
+                JArray jsonQuestions = (JArray)(jsonResult["EquipmentTypeQuestion"]);
+                int numQuestions = jsonQuestions.Count;
+                for (int questionIndex = 0; questionIndex < numQuestions; questionIndex++)
                 {
-                    JObject aForm = (JObject)jsonFormRecords[formRecordIndex];
-                    int formID = getJSONObjectInt(aForm, @"", "id");
-                    EquipmentTypeQuestion newForm = new EquipmentTypeQuestion(formID);
-                    templateList.Add(newForm);
+                    JObject aQuestion = (JObject)jsonQuestions[questionIndex];
+                    int questionID = getJSONObjectInt(aQuestion, @"", "id");
+                    EquipmentTypeQuestion newQuestion = new EquipmentTypeQuestion(questionID);
+                    questionList.Add(newQuestion);
                 }
 
-                return templateList;
+                return questionList;
             }
 
             /// <summary>

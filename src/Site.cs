@@ -213,7 +213,7 @@ namespace MiroVio
             /// </summary>
             public List<SiteTask> getActiveSiteTasks()
             {
-                List<SiteTask> equipmentList = new List<SiteTask>();
+                List<SiteTask> siteTaskList = new List<SiteTask>();
 
                 string responseBody = getSiteActiveTasks(id);
                 if (responseBody != null)
@@ -223,17 +223,17 @@ namespace MiroVio
                     {
                         JObject arrayRow = (JObject)responseJSON[i];
                         SiteTask newSiteTask = new SiteTask(arrayRow);
-                        equipmentList.Add(newSiteTask);
+                        siteTaskList.Add(newSiteTask);
                     }
                 }
-                return equipmentList;
+                return siteTaskList;
             }
             /// <summary>
             /// A null response yields an empty list.
             /// </summary>
             public List<SiteTask> getSiteTasksByExtRef(string extref)
             {
-                List<SiteTask> equipmentList = new List<SiteTask>();
+                List<SiteTask> siteTaskList = new List<SiteTask>();
 
                 string responseBody = CalneVik.getSiteTasksByExtRef(id, extref);
 
@@ -244,10 +244,10 @@ namespace MiroVio
                     {
                         JObject arrayRow = (JObject)responseJSON[i];
                         SiteTask newSiteTask = new SiteTask(arrayRow);
-                        equipmentList.Add(newSiteTask);
+                        siteTaskList.Add(newSiteTask);
                     }
                 }
-                return equipmentList;
+                return siteTaskList;
             }
 
             /// <summary>
