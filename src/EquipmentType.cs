@@ -76,8 +76,8 @@ namespace MiroVio
             // If there are any errors then a ValidationFailureException is thrown.
             public int Save()
             {
-                string putpostHandler = getAPIPath() + (id == 0 ? "/equipmenttypes" : "/equipmenttype/" + id);
-                string result = PostRequest(putpostHandler, this.asJSON());
+                string url = getAPIPath() + (id == 0 ? "/equipmenttypes" : "/equipmenttype/" + id);
+                string result = PostRequest(url, this.asJSON());
                 try
                 {
                     JObject json = JObject.Parse(result);
@@ -163,8 +163,8 @@ namespace MiroVio
             /// </summary>
             public bool copyQuestionsAndAttributesFrom(int copy_from_id)
             {
-                string putpostHandler = getAPIPath() + "/equipmenttype/" + id + "/copy/" + copy_from_id;
-                string result = PostRequest(putpostHandler, "xx");
+                string url = getAPIPath() + "/equipmenttype/" + id + "/copy/" + copy_from_id;
+                string result = PostRequest(url, "xx");
                 try
                 {
                     JObject json = JObject.Parse(result);
@@ -184,8 +184,8 @@ namespace MiroVio
 
             public int AddEquipmentAttribute(EquipmentTypesEquipmentAttribute newEquipmentTypesEquipmentAttribute)
             {
-                string putpostHandler = getAPIPath() + "/equipmenttype/" + id + "/equipmentattributes";
-                string result = PostRequest(putpostHandler, newEquipmentTypesEquipmentAttribute.asJSON());
+                string url = getAPIPath() + "/equipmenttype/" + id + "/equipmentattributes";
+                string result = PostRequest(url, newEquipmentTypesEquipmentAttribute.asJSON());
                 try
                 {
                     JObject json = JObject.Parse(result);
@@ -210,8 +210,8 @@ namespace MiroVio
 
             public bool RemoveEquipmentAttribute(int equipment_attribute_id)
             {
-                string deleteHandler = getAPIPath() + "/equipmenttype/" + id + "/equipmentattributes/" + equipment_attribute_id;
-                string result = DeleteRequest(deleteHandler, null);
+                string url = getAPIPath() + "/equipmenttype/" + id + "/equipmentattributes/" + equipment_attribute_id;
+                string result = DeleteRequest(url, null);
                 try
                 {
                     JObject json = JObject.Parse(result);
@@ -239,8 +239,8 @@ namespace MiroVio
 
             public int AddEquipmentTypeQuestion(EquipmentTypeQuestion newEquipmentTypeQuestion)
             {
-                string putpostHandler = getAPIPath() + "/equipmenttype/" + id + "/equipmenttypequestions";
-                string result = PostRequest(putpostHandler, newEquipmentTypeQuestion.asJSON());
+                string url = getAPIPath() + "/equipmenttype/" + id + "/equipmenttypequestions";
+                string result = PostRequest(url, newEquipmentTypeQuestion.asJSON());
                 try
                 {
                     JObject json = JObject.Parse(result);
@@ -471,8 +471,8 @@ namespace MiroVio
             /// </summary>
             public int Save()
             {
-                string putpostHandler = getAPIPath() + "/equipmenttypequestion/" + id;
-                string result = PostRequest(putpostHandler, this.asJSON());
+                string url = getAPIPath() + "/equipmenttypequestion/" + id;
+                string result = PostRequest(url, this.asJSON());
                 try
                 {
                     JObject json = JObject.Parse(result);

@@ -120,8 +120,8 @@ namespace MiroVio
             public int Save()
             {
                 Validate();
-                string putpostHandler = getAPIPath() + (id == 0 ? "/masterequipments" : "/masterequipment/" + id);
-                string result = PostRequest(putpostHandler, this.asJSON());
+                string url = getAPIPath() + (id == 0 ? "/masterequipments" : "/masterequipment/" + id);
+                string result = PostRequest(url, this.asJSON());
                 try
                 {
                     JObject json = JObject.Parse(result);
@@ -150,8 +150,8 @@ namespace MiroVio
             /// </summary>
             public bool Delete()
             {
-                string putpostHandler = getAPIPath() + "/masterequipment/" + id;
-                string result = DeleteRequest(putpostHandler, "");
+                string url = getAPIPath() + "/masterequipment/" + id;
+                string result = DeleteRequest(url, "");
                 try
                 {
                     JObject json = JObject.Parse(result);
